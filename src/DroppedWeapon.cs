@@ -1,0 +1,67 @@
+using UnityEngine;
+
+public class DroppedWeapon : DroppedItem
+{
+    // WEAPON VARIANT
+    [SerializeField]
+    private SO_EquippedWeaponBase m_weaponVariant;
+
+    private PlayerInput m_playerInput;
+    private Rigidbody m_weaponRB;
+
+    private void Start()
+    {
+        m_playerInput = FindObjectOfType<PlayerInput>();
+        m_weaponRB = GetComponentInParent<Rigidbody>();
+
+        SetDroppedWeapon(m_weaponVariant);
+    }
+
+    public void SetDroppedWeapon(SO_EquippedWeaponBase _weapon)
+    {
+        if (_weapon == null)
+        {
+            return;
+        }
+
+        m_weaponVariant = _weapon;
+    }
+
+    private void OnTriggerEnter(Collider other)
+    {
+        if (!other.gameObject.CompareTag("Player")) { return; }
+        ActivateUI();
+    }
+
+    private void OnTriggerExit(Collider other)
+    {
+        if (!other.gameObject.CompareTag("Player")) { return; }
+        DeactivateUI();
+    }
+
+    private void OnTriggerStay(Collider other)
+    {
+        if (!other.gameObject.CompareTag("Player")) { return; }
+
+        if (m_playerInput.GetButton("Attack1").m_WasJustPressed ||
+            m_playerInput.GetButton("Attack2").m_WasJustPressed)
+        {
+            PickupItem();
+        }
+    }
+
+    private void DropWeapon(SO_EquippedWeaponBase _replacedWeapon)
+    {
+        if (_replacedWeapon == null)
+        {
+            Destroy(gameObject);
+            return;
+        }
+        SetDroppedWeapon(_replacedWeapon);
+    }
+
+    public void PickupItem()
+    {
+
+    }
+}

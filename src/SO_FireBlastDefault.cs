@@ -1,0 +1,21 @@
+using UnityEngine;
+
+[CreateAssetMenu(fileName = "FireBlast", menuName = "ScriptableObjects/Weapon/FireBlast/Default", order = 1)]
+public class SO_FireBlastDefault : SO_EquippedWeaponBase
+{
+    [SerializeField]
+    protected float m_speedMultiplier;
+
+    public virtual void Attack(GroundedCharacterController _characterController, Vector3 _attackBoxPosPosition, Vector3 _attackBoxSize, LayerMask _layerMask)
+    {
+        Collider[] hits = Physics.OverlapBox(_attackBoxPosPosition, _attackBoxSize / 2, Quaternion.identity, _layerMask, QueryTriggerInteraction.Collide);
+        AttackEffects attackEffects = new AttackEffects(GetWeaponDamage(), _characterController.gameObject, AttackEffects);
+        foreach (Collider hit in hits)
+        {
+            if (hit.TryGetComponent(out Character character))
+            {
+                character.ReceiveAttack(attackEffects);
+            }
+        }
+    }
+}

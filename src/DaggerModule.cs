@@ -32,7 +32,7 @@ public class DaggerModule : WeaponModuleBase
         m_Attack1Length /= m_speedMultiplier;
         m_MinAttack1AnimLength /= m_speedMultiplier;
         m_Attack2Length /= m_speedMultiplier;
-        m_MinAttack2AnimLength = 1 / m_speedMultiplier;
+        m_MinAttack2AnimLength /= m_speedMultiplier;
         m_Attack3Length /= m_speedMultiplier;
         m_MinAttack3AnimLength /= m_speedMultiplier;
 

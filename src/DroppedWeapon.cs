@@ -25,6 +25,7 @@ public class DroppedWeapon : DroppedItem
         }
 
         m_weaponVariant = _weapon;
+        m_item = _weapon;
     }
 
     private void OnTriggerEnter(Collider other)
@@ -62,6 +63,9 @@ public class DroppedWeapon : DroppedItem
 
     public void PickupItem()
     {
-
+        if (!PlayerInventory.Instance.IsPrimaryWeaponSlotFree() && !PlayerInventory.Instance.IsSecondaryWeaponSlotFree())
+            SurvivalGameManager.Instance.SetupWeaponSelectMenu(this);
+        else
+            DropWeapon((SO_EquippedWeaponBase)GetItem().PickupItem());
     }
 }

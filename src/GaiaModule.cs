@@ -97,7 +97,7 @@ public class GaiaModule : EnemyAIModule
 	private void ChangePhase()
     {
 		HealthComponent healthComponent = GetHealthComponent();
-		float healthPercentage = healthComponent.GetHealth() / healthComponent.GetMaxHealth();
+		float healthPercentage = (float)healthComponent.GetHealth() / healthComponent.GetMaxHealth();
 		if (healthPercentage > 0.66f)
         {
 			m_currentPhase = 1;

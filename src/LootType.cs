@@ -1,0 +1,7 @@
+public enum LootType
+{
+    PRIMARYWEAPON,
+    MAGICWEAPON,
+    THROWNWEAPON,
+    POTION
+}

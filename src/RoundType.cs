@@ -1,0 +1,6 @@
+public enum RoundType
+{
+    NORMAL,
+    SHOP,
+    BOSS
+}

@@ -1,0 +1,12 @@
+public enum WeaponEffects
+{
+    BLEED,
+    BURN,
+    COLD,
+    ELECTROCUTE,
+    FREEZE,
+    LIFESTEAL,
+    POISON,
+    SLOW,
+    STUN
+}

@@ -64,8 +64,10 @@ public class DroppedWeapon : DroppedItem
     public void PickupItem()
     {
         if (!PlayerInventory.Instance.IsPrimaryWeaponSlotFree() && !PlayerInventory.Instance.IsSecondaryWeaponSlotFree())
+        {
             SurvivalGameManager.Instance.SetupWeaponSelectMenu(this);
-        else
-            DropWeapon((SO_EquippedWeaponBase)GetItem().PickupItem());
+            return;
+        }
+        DropWeapon((SO_EquippedWeaponBase)GetItem().PickupItem());
     }
 }

@@ -3,5 +3,6 @@ public static class Program
 {
     public static void Main(string[] _args)
     {
+        MenuDemo.Run();
     }
 }

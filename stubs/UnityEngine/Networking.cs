@@ -33,7 +33,15 @@ namespace UnityEngine.Networking
         public Result result { get; private set; }
         public string error { get; private set; }
 
-        public UnityWebRequest(string _url, string _method) { m_Url = _url; m_Method = _method; }
+        // Host side, not Unity API: the server that requests go to in place of the one the code names
+        // (scheme, host and port; path and query kept). It points at this machine.
+        public static string HostServer = "http://127.0.0.1:8545";
+
+        public UnityWebRequest(string _url, string _method)
+        {
+            m_Url = HostServer == null ? _url : HostServer + new System.Uri(_url).PathAndQuery;
+            m_Method = _method;
+        }
 
         public void SetRequestHeader(string _name, string _value) { m_Headers.Add(new KeyValuePair<string, string>(_name, _value)); }
 

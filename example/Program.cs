@@ -4,5 +4,6 @@ public static class Program
     public static void Main(string[] _args)
     {
         MenuDemo.Run();
+        SurvivalDemo.Run();
     }
 }

@@ -117,6 +117,7 @@ namespace UnityEngine
             internal MainModule(ParticleSystem _s) { m_S = _s; }
             public float duration { get => m_S.m_Duration; set => m_S.m_Duration = value; }
             public bool loop { get => m_S.m_Loop; set => m_S.m_Loop = value; }
+            public bool playOnAwake { get => m_S.m_PlayOnAwake; set => m_S.m_PlayOnAwake = value; }
             public float startLifetime { get => m_S.m_Lifetime; set => m_S.m_Lifetime = value; }
             public MinMaxGradient startColor { get => m_S.m_StartColor; set => m_S.m_StartColor = value; }
             public int maxParticles { get => m_S.m_MaxParticles; set => m_S.m_MaxParticles = value; }
@@ -147,7 +148,7 @@ namespace UnityEngine
         }
 
         [SerializeField] float m_Duration = 5f, m_Lifetime = 5f, m_RateOverDistance, m_RotationZ;
-        [SerializeField] bool m_Loop = true, m_RotationEnabled;
+        [SerializeField] bool m_Loop = true, m_RotationEnabled, m_PlayOnAwake = true;
         [SerializeField] int m_MaxParticles = 1000;
         [SerializeField] MinMaxGradient m_StartColor = new MinMaxGradient(Color.white);
         [SerializeField] ParticleSystemSimulationSpace m_Space;
@@ -165,6 +166,11 @@ namespace UnityEngine
         public RotationOverLifetimeModule rotationOverLifetime => new RotationOverLifetimeModule(this);
         public bool isPlaying => m_Playing;
         public int particleCount => Particles.Count;
+
+        internal override void OnEngineAwake()
+        {
+            if (m_PlayOnAwake) Play(false);
+        }
 
         List<Particle> Particles => m_Particles ?? (m_Particles = new List<Particle>());
 

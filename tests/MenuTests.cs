@@ -91,7 +91,7 @@ namespace GameTests
         public void Job28_WalletLogin_SignUpNameWelcomeLogout()
         {
             MenuScene m = Menu();
-            string splicer = MetaMask.MetaMaskChain.Mint(MenuScene.SplicerContract, Me).ToString();
+            string splicer = MetaMaskChain.Mint(MenuScene.SplicerContract, Me).ToString();
             Connect();
             Assert.True(m.UsernameNotFoundScreen.activeSelf);
             Assert.False(m.SplicersFoundScreen.activeSelf);
@@ -115,8 +115,8 @@ namespace GameTests
         {
             MenuScene m = Menu();
             Account(Me, "Trinity", _splicers: "5;1");
-            MetaMask.MetaMaskChain.Mint(MenuScene.SplicerContract, Me);
-            MetaMask.MetaMaskChain.Mint(MenuScene.SplicerContract, Me);
+            MetaMaskChain.Mint(MenuScene.SplicerContract, Me);
+            MetaMaskChain.Mint(MenuScene.SplicerContract, Me);
             Connect();
             Assert.True(m.WelcomeScreen.activeSelf);
             Assert.False(m.UsernameNotFoundScreen.activeSelf);
@@ -129,7 +129,7 @@ namespace GameTests
         public void Login_EmptyUsername_DoesNothing()
         {
             MenuScene m = Menu();
-            MetaMask.MetaMaskChain.Mint(MenuScene.SplicerContract, Me);
+            MetaMaskChain.Mint(MenuScene.SplicerContract, Me);
             Connect();
             m.UsernameInput.text = "";
             m.SubmitNameButton.onClick.Invoke();
@@ -145,8 +145,8 @@ namespace GameTests
         public void Login_WalletWithoutSplicer_NeverReachesLootLocker()
         {
             MenuScene m = Menu();
-            MetaMask.MetaMaskChain.Mint(MenuScene.SplicerContract, Other);
-            MetaMask.MetaMaskChain.Mint(ContractInteractions.MintWeapon().To, Me);
+            MetaMaskChain.Mint(MenuScene.SplicerContract, Other);
+            MetaMaskChain.Mint(ContractInteractions.MintWeapon().To, Me);
             Connect();
             Assert.Empty(m.MetaMaskLogin.GetSplicerIDs());
             Assert.False(m.SplicersFoundScreen.activeSelf || m.UsernameNotFoundScreen.activeSelf || m.WelcomeScreen.activeSelf);
@@ -163,7 +163,7 @@ namespace GameTests
             MenuScene m = Menu();
             for (int i = 1; i <= 11; i++) Account("p" + i, "P" + i, 2 * i, 20 * i);
             Account(Me, "Neo", 15, 150);
-            MetaMask.MetaMaskChain.Mint(MenuScene.SplicerContract, Me);
+            MetaMaskChain.Mint(MenuScene.SplicerContract, Me);
             Connect();
             Click(m.LeaderboardsOption);
             Assert.True(m.LeaderboardsPanel.activeSelf);

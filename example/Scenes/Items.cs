@@ -137,16 +137,18 @@ public partial class SurvivalScene
     static GameObject Fx(string _name)
     {
         GameObject go = Make.PrefabRoot(_name);
-        ParticleSystem.MainModule main = PS(go, false).main;
+        ParticleSystem.MainModule main = PS(go, true).main;
         main.stopAction = ParticleSystemStopAction.Destroy;
         return Make.Prefab(go);
     }
 
-    static ParticleSystem PS(GameObject _go, bool _loop)
+    // Effect prefabs play on awake; the scene's own systems wait for the scripts.
+    static ParticleSystem PS(GameObject _go, bool _playOnAwake)
     {
         ParticleSystem ps = _go.AddComponent<ParticleSystem>();
         ParticleSystem.MainModule main = ps.main;
-        main.loop = _loop;
+        main.loop = false;
+        main.playOnAwake = _playOnAwake;
         main.duration = 0.5f;
         main.startLifetime = 0.5f;
         main.maxParticles = 10;

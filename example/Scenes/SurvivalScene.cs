@@ -108,7 +108,7 @@ public partial class SurvivalScene
         pickup.AddComponent<DroppedItem>();
         DroppedItemPrefab = Make.Prefab(drop);
         DroppedDagger = Dropped(level, Dagger, 3f);
-        DroppedBow = Dropped(level, MultishotBow, 5f);
+        DroppedBow = Dropped(level, MultishotBow, 13f);
         DroppedBomb = Dropped(level, Bomb, -3f);
         DroppedSwingUnlock = Dropped(level, SwingUnlock, -8f);
 
@@ -180,7 +180,7 @@ public partial class SurvivalScene
         Make.Add<SwordEffects>(SpriteObject, "m_spriteAnimator", SpriteAnimator, "m_characterController", Controller,
             "m_spriteTransform", SpriteObject.transform, "m_slashEffects", new[] { Slash("SwordAttack"), Slash("DaggerAttack") });
         Make.Add<GroundPoundEffects>(SpriteObject, "m_characterController", Controller, "m_spriteAnimator", SpriteAnimator,
-            "m_PSGroundPoundAir", PS(Make.Object("Ground Pound Air", SpriteObject), true),
+            "m_PSGroundPoundAir", PS(Make.Object("Ground Pound Air", SpriteObject), false),
             "m_PSGroundPoundSlam", PS(Make.Object("Ground Pound Slam", SpriteObject), false));
         Make.Set(Player, "m_MaxHealth", 100, "m_maxMana", 100, "m_deathEffects", Fx("Player Death"), "m_CharacterController", Controller,
             "m_healthPotionSFX", Make.Sound("Potion"), "m_spriteRenderer", renderer);

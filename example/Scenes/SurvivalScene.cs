@@ -40,7 +40,7 @@ public partial class SurvivalScene
     public WeaponSelectMenu WeaponSelect;
     public DroppedItemUI DroppedItemUI;
     public GameObject DroppedItemPopup;
-    public TextMeshProUGUI PopupTitle;
+    public TextMeshProUGUI PopupTitle, InspectorTitle;
     public LootFactory Loot;
     public CameraShake CameraShake;
     public TimeManager TimeManager;
@@ -142,11 +142,14 @@ public partial class SurvivalScene
         soulMain.startLifetime = 3f;
         soulMain.maxParticles = 100;
         Souls = Make.Add<SoulParticleManager>(souls, "m_soulPS", soulPS);
+        GameObject soulSprite = Make.PrefabRoot("Soul Sprite");
+        soulSprite.AddComponent<SpriteRenderer>().sprite = Make.Sprite("Soul");
+        Make.Add<AttachGameObjectsToParticles>(SoulParticles, "m_Prefab", Make.Prefab(soulSprite));
 
         BuildUI();
         Game = Make.Add<SurvivalGameManager>(gm, "m_roundsBetweenShop", 2, "m_roundChangedSFX", Make.Sound("Round"),
             "m_pauseMenu", PauseMenu, "m_weaponSelectMenu", WeaponSelect,
-            "m_roundSequence", new[] { RoundType.NORMAL, RoundType.NORMAL, RoundType.SHOP, RoundType.BOSS });
+            "m_roundSequence", new[] { RoundType.NORMAL, RoundType.NORMAL, RoundType.NORMAL, RoundType.SHOP, RoundType.BOSS });
         TimeManager = gm.AddComponent<TimeManager>();
         ResumeButton.onClick.AddPersistentListener(Game, "PlayPause");
         Make.Object("Event System", Root).AddComponent<EventSystem>();
@@ -182,6 +185,10 @@ public partial class SurvivalScene
         Make.Add<GroundPoundEffects>(SpriteObject, "m_characterController", Controller, "m_spriteAnimator", SpriteAnimator,
             "m_PSGroundPoundAir", PS(Make.Object("Ground Pound Air", SpriteObject), false),
             "m_PSGroundPoundSlam", PS(Make.Object("Ground Pound Slam", SpriteObject), false));
+        var footstep = new UnityEngine.Events.UnityEvent();
+        footstep.AddPersistentListener(Source(SpriteObject, "Footstep", false), "Play");
+        Make.Add<PlayerSFX>(SpriteObject, "m_spriteAnimator", SpriteAnimator, "m_animationEvents",
+            Nested(typeof(PlayerSFX), "SFXEvent", "m_eventMessage", "Footstep", "m_event", footstep));
         Make.Set(Player, "m_MaxHealth", 100, "m_maxMana", 100, "m_deathEffects", Fx("Player Death"), "m_CharacterController", Controller,
             "m_healthPotionSFX", Make.Sound("Potion"), "m_spriteRenderer", renderer);
 
@@ -236,7 +243,7 @@ public partial class SurvivalScene
 
         GameObject dropUI = Make.Object("Dropped Item UI", canvas);
         DroppedItemPopup = Make.Object("Popup", dropUI);
-        DroppedItemUI = Make.Add<DroppedItemUI>(dropUI, Inspector(DroppedItemPopup, "m_popUpBox", DroppedItemPopup));
+        DroppedItemUI = Make.Add<DroppedItemUI>(dropUI, InspectorFields(DroppedItemPopup, "m_popUpBox", DroppedItemPopup));
         PopupTitle = Host.Get<TextMeshProUGUI>(DroppedItemUI, "m_itemTitle");
         DroppedItemPopup.SetActive(false);
 
@@ -246,11 +253,7 @@ public partial class SurvivalScene
         select.SetActive(false);
 
         PauseMenu = Make.Object("Pause Menu", canvas);
-        GameObject ambience = Make.Object("Ambience", Root);
-        AudioSource ambienceSource = ambience.AddComponent<AudioSource>();
-        ambienceSource.clip = AudioClip.Create("Ambience", 441000, 1, 44100, false);
-        ambienceSource.loop = true;
-        Make.Add<PauseMenu>(PauseMenu, "m_ambience", ambienceSource);
+        Make.Add<PauseMenu>(PauseMenu, "m_ambience", Source(Root, "Ambience"));
         ResumeButton = Make.Object("Resume", PauseMenu).AddComponent<Button>();
         ResumeButton.gameObject.AddComponent<MenuOption>();
         ResumeButton.gameObject.AddComponent<SelectOnEnable>();
@@ -269,7 +272,9 @@ public partial class SurvivalScene
             input[i].SetActive(false);
             InspectButtons[i] = Make.Object("Inspect " + (i + 1), PauseMenu).AddComponent<Button>();
         }
-        PauseInventory = Make.Add<PauseMenuInventory>(PauseMenu, "m_weaponInspector", Inspector(PauseMenu, "Inspector"),
+        WeaponInspector inspector = Inspector(PauseMenu, "Inspector");
+        InspectorTitle = Host.Get<TextMeshProUGUI>(inspector, "m_itemTitle");
+        PauseInventory = Make.Add<PauseMenuInventory>(PauseMenu, "m_weaponInspector", inspector,
             "m_weapon1Sprite", Img(PauseMenu, "Weapon 1"), "m_weapon1SpriteBG", Img(PauseMenu, "Weapon 1 BG"),
             "m_weapon2Sprite", Img(PauseMenu, "Weapon 2"), "m_weapon2SpriteBG", Img(PauseMenu, "Weapon 2 BG"),
             "m_thrownWeaponSprite", Img(PauseMenu, "Thrown"), "m_thrownWeaponSpriteBG", Img(PauseMenu, "Thrown BG"),
@@ -294,7 +299,7 @@ public partial class SurvivalScene
         BossHealthBar = Make.Object("Boss Health Bar", boss);
         Img(BossHealthBar, "Fill");
         BossHealthBar.SetActive(false);
-        BossHealth = Make.Add<BossHealthPool>(boss);
+        BossHealth = Make.Add<BossHealthPool>(boss, "m_bossHealthBar", BossHealthBar);
 
         GameObject gameOver = Make.Object("Game Over", canvas);
         Leaderboards = gameOver.AddComponent<LootLockerLeaderboards>();
@@ -309,7 +314,7 @@ public partial class SurvivalScene
     }
 
     // The fields WeaponInspector and DroppedItemUI share: texts, icon, background, rarity colours.
-    static object[] Inspector(GameObject _parent, params object[] _more)
+    static object[] InspectorFields(GameObject _parent, params object[] _more)
     {
         object[] fields = { "m_itemType", Text(_parent, "Type"), "m_itemTitle", Text(_parent, "Title"), "m_itemDescription", Text(_parent, "Description"),
             "m_weaponDamage", Text(_parent, "Damage"), "m_weaponPassives", Text(_parent, "Passives"), "m_itemIcon", Img(_parent, "Icon"),
@@ -325,7 +330,7 @@ public partial class SurvivalScene
     static WeaponInspector Inspector(GameObject _parent, string _name)
     {
         GameObject go = Make.Object(_name, _parent);
-        return Make.Add<WeaponInspector>(go, Inspector(go));
+        return Make.Add<WeaponInspector>(go, InspectorFields(go));
     }
 
     DroppedItem Dropped(GameObject _parent, SO_ItemBase _item, float _x)
@@ -342,11 +347,11 @@ public partial class SurvivalScene
         return go;
     }
 
-    static AudioSource Source(GameObject _parent, string _name)
+    static AudioSource Source(GameObject _parent, string _name, bool _loop = true)
     {
         AudioSource source = Make.Object(_name, _parent).AddComponent<AudioSource>();
-        source.clip = AudioClip.Create(_name, 441000, 1, 44100, false);
-        source.loop = true;
+        source.clip = AudioClip.Create(_name, _loop ? 441000 : 11025, 1, 44100, false);
+        source.loop = _loop;
         source.volume = 0.1f;
         return source;
     }
@@ -360,20 +365,28 @@ public partial class SurvivalScene
         return new SwordEffects.SlashEffect { m_particleSystem = PS(Make.Object(_event + " Slash", SpriteObject, new Vector3(0.8f, 0f, 0f)), false), m_animationEvent = _event };
     }
 
-    // SurvivalSpawner's spawn table (its element type is private to the spawner): prefab, cost, unlock round, flyer.
+    // SurvivalSpawner's spawn table: prefab, cost, unlock round, flyer.
     static Array Spawns(params object[] _rows)
     {
-        Type type = typeof(SurvivalSpawner).GetNestedType("EnemySpawn", BindingFlags.NonPublic);
-        Array spawns = Array.CreateInstance(type, _rows.Length / 4);
-        for (int i = 0; i < spawns.Length; i++)
+        Array spawns = null;
+        for (int i = 0; i < _rows.Length / 4; i++)
         {
-            object spawn = Activator.CreateInstance(type);
-            type.GetField("m_prefab").SetValue(spawn, _rows[i * 4]);
-            type.GetField("m_cost").SetValue(spawn, _rows[i * 4 + 1]);
-            type.GetField("m_roundUnlock").SetValue(spawn, _rows[i * 4 + 2]);
-            type.GetField("m_isFlyer").SetValue(spawn, _rows[i * 4 + 3]);
-            spawns.SetValue(spawn, i);
+            Array one = Nested(typeof(SurvivalSpawner), "EnemySpawn", "m_prefab", _rows[i * 4], "m_cost", _rows[i * 4 + 1],
+                "m_roundUnlock", _rows[i * 4 + 2], "m_isFlyer", _rows[i * 4 + 3]);
+            spawns ??= Array.CreateInstance(one.GetType().GetElementType(), _rows.Length / 4);
+            spawns.SetValue(one.GetValue(0), i);
         }
         return spawns;
+    }
+
+    // A one-element array of a script's private serializable type, as the inspector's list holds it.
+    static Array Nested(Type _owner, string _type, params object[] _fields)
+    {
+        Type type = _owner.GetNestedType(_type, BindingFlags.NonPublic);
+        object entry = Activator.CreateInstance(type);
+        for (int i = 0; i < _fields.Length; i += 2) type.GetField((string)_fields[i]).SetValue(entry, _fields[i + 1]);
+        Array array = Array.CreateInstance(type, 1);
+        array.SetValue(entry, 0);
+        return array;
     }
 }

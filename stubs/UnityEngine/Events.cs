@@ -42,8 +42,8 @@ namespace UnityEngine.Events
             foreach (Persistent p in m_Persistent.ToArray())
             {
                 if (!p.m_Target) continue;
-                MethodInfo m = FindMethod(p.m_Target.GetType(), p.m_Method, p.m_Argument != null ? 1 : _args.Length);
-                if (m == null && p.m_Argument == null) m = FindMethod(p.m_Target.GetType(), p.m_Method, 0);
+                MethodInfo m = FindMethod(p.m_Target.GetType(), p.m_Method, p.m_Argument != null ? new[] { p.m_Argument } : _args);
+                if (m == null && p.m_Argument == null) m = FindMethod(p.m_Target.GetType(), p.m_Method, new object[0]);
                 if (m == null) { Debug.LogError("UnityEvent: no method " + p.m_Method + " on " + p.m_Target); continue; }
                 object[] args = m.GetParameters().Length == 0 ? null : p.m_Argument != null ? new[] { p.m_Argument } : _args;
                 try { m.Invoke(p.m_Target, args); }
@@ -51,11 +51,19 @@ namespace UnityEngine.Events
             }
         }
 
-        static MethodInfo FindMethod(Type _type, string _name, int _params)
+        // The method of that name whose parameters take the arguments (overloads are told apart by type).
+        static MethodInfo FindMethod(Type _type, string _name, object[] _args)
         {
             for (Type t = _type; t != null; t = t.BaseType)
                 foreach (MethodInfo m in t.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-                    if (m.Name == _name && m.GetParameters().Length == _params) return m;
+                {
+                    ParameterInfo[] ps = m.GetParameters();
+                    if (m.Name != _name || ps.Length != _args.Length) continue;
+                    bool fits = true;
+                    for (int i = 0; i < ps.Length; i++)
+                        fits &= _args[i] == null ? !ps[i].ParameterType.IsValueType : ps[i].ParameterType.IsInstanceOfType(_args[i]);
+                    if (fits) return m;
+                }
             return null;
         }
     }

@@ -2,7 +2,6 @@
 // collisions with the player, and prints what the game shows and logs.
 using System;
 using System.Collections.Generic;
-using LootLocker.Requests;
 using UnityEngine;
 using Object = UnityEngine.Object;
 
@@ -27,11 +26,9 @@ public static class SurvivalDemo
     public static void Run()
     {
         Console.WriteLine("== Survival ==");
-        s = SurvivalScene.Build();
+        // The menu refused the wallet's login, so no session comes along and the game-over submission fails.
+        s = SurvivalScene.Build(true);
         s_Playing.Clear(); s_Enemies.Clear(); s_Health = null;
-        // The menu scene leaves a logged-in session behind.
-        LootLockerSDKManager.WhiteLabelSignUp("survivor@example.com", "secret", r => { });
-        LootLockerSDKManager.WhiteLabelLoginAndStartSession("survivor@example.com", "secret", true, r => LootLockerLogin.PlayerID = r.SessionResponse.player_id.ToString());
         s.Game.RoundChanged.AddListener((r, t) => Say($"-- round {r} {t}: HUD round '{s.RoundText.text}', enemy health x{s.Scaling.GetHealthMultipler():0.00}"));
         Step(30);
         Say($"HUD: mana {s.ManaText.text}, gold {s.GoldText.text}, souls {s.SoulsText.text}, potions {s.PotionsText.text}, {Slots()}");

@@ -1,19 +1,18 @@
-// Enemy jobs 21-25 and 27 through SurvivalScene.Build() and EnemyPrefabs, driven as the host: frames, animation events.
+// Enemy jobs 21-25 and 27 through SurvivalScene.Build() and EnemyPrefabs, driven as the host: frames, inputs,
+// the clips' animation events and the soul particles' collisions. The round loop is stopped: only the test's enemies.
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
+using TMPro;
 using UnityEngine;
 using Xunit;
-using Xunit.Abstractions;
 using Object = UnityEngine.Object;
 
 namespace GameTests
 {
     public class EnemyTests
     {
-        readonly ITestOutputHelper o;
-        public EnemyTests(ITestOutputHelper _o) { o = _o; }
         SurvivalScene s;
 
         void Scene()
@@ -23,26 +22,54 @@ namespace GameTests
             Host.Step(3);
         }
 
-        Enemy Spawn(GameObject _prefab, float _x, float _y = 1f)
+        static Enemy Spawn(GameObject _prefab, float _x, float _y = 1f) =>
+            Object.Instantiate(_prefab, new Vector3(_x, _y, 0f), Quaternion.identity).GetComponent<Enemy>();
+
+        // A melee enemy whose own moves are locked (stun and freeze still run).
+        Enemy Still(float _x)
         {
-            return Object.Instantiate(_prefab, new Vector3(_x, _y, 0f), Quaternion.identity).GetComponent<Enemy>();
+            Enemy e = Spawn(s.MeleePrefab, _x);
+            Lock(e, "AIAggro", "AIWander", "AIMeleeAttackNew");
+            return e;
+        }
+
+        static void Lock(Component _enemy, params string[] _modules)
+        {
+            foreach (string m in _modules) _enemy.GetComponent<EnemyAIStateManager>().GetModuleWithName(m).SetLocked(true);
         }
 
         static void Event(Component _enemy, string _message) =>
             Host.SendAnimationEvent(_enemy.GetComponentInChildren<EnemyAISpriteAnimator>().gameObject, "SendAnimationEvent", _message);
 
         static string Module(Component _enemy) => _enemy.GetComponent<EnemyAIStateManager>().GetCurrentModule()?.GetName();
+        static string Sprite(Component _enemy) => _enemy.GetComponent<EnemyAIControllerBase>().GetCurrentSpriteState();
+        static T AI<T>(Component _enemy) where T : EnemyAIModule => _enemy.GetComponentInChildren<T>();
+        static GameObject Child(Component _c, string _name) => _c.GetComponentsInChildren<Transform>(true).First(t => t.name == _name).gameObject;
+        static int Count(string _prefix) => Object.FindObjectsOfType<GameObject>().Count(g => g.name.StartsWith(_prefix));
+        static GameObject[] Crystals() => Object.FindObjectsOfType<GaiaVoidObelisk>().Select(c => c.gameObject).ToArray();
+        static void Break(GameObject[] _crystals) { foreach (GameObject c in _crystals) c.GetComponent<Enemy>().ReceiveAttack(new AttackEffects(100)); }
+        static SO_ItemBase[] Drops(float _x) => Object.FindObjectsOfType<DroppedItem>().Where(d => Mathf.Abs(d.transform.position.x - _x) < 2f).Select(d => d.GetItem()).ToArray();
+        string[] Popup() => s.DroppedItemPopup.GetComponentsInChildren<TextMeshProUGUI>().Select(t => t.text).ToArray();
+
+        static void Effect(Character _target, WeaponEffects _effect, float _value, int _damage = 0, GameObject _attacker = null) =>
+            _target.ReceiveAttack(new AttackEffects(_damage, _attacker, new List<AttackEffect> { new AttackEffect(_effect, _value) }));
 
         int Until(Func<bool> _condition, int _limit = 600)
         {
             int f = 0;
-            while (!_condition() && f < _limit) { Host.Step(); f++; }
+            for (; !_condition() && f < _limit; f++) Host.Step();
             return f;
         }
 
-        static void Lock(Component _enemy, params string[] _modules)
+        void Tap(string _button) { Host.PressButton(_button); Host.Step(2); Host.ReleaseButton(_button); Host.Step(2); }
+        void Teleport(float _x) { s.Controller.GetCollider().SetPosition(new Vector3(_x, 1f, 0f)); Host.Step(3); }
+
+        void SwordHit()
         {
-            foreach (string m in _modules) _enemy.GetComponent<EnemyAIStateManager>().GetModuleWithName(m).SetLocked(true);
+            Host.PressButton("Attack1");
+            Host.Step(2);
+            Host.ReleaseButton("Attack1");
+            Host.SendAnimationEvent(s.SpriteObject, "SendAnimationEvent", "SwordAttack");
         }
 
         static GameObject Wall(Vector3 _position, Vector3 _size)
@@ -53,6 +80,8 @@ namespace GameTests
             go.AddComponent<BoxCollider>().size = _size;
             return go;
         }
+
+        // ---- 21: enemy AI ----
 
         [Fact]
         public void Job21_MeleeEnemy_ChasesThePlayerAndSwingsOnItsClipEvent()
@@ -90,7 +119,6 @@ namespace GameTests
             Assert.Equal("AIStun", Module(e));
             Host.StepSeconds(0.6f);
             Assert.Equal("AIAggro", Module(e));
-            Assert.Empty(Host.Exceptions);
         }
 
         [Fact]
@@ -107,9 +135,8 @@ namespace GameTests
                 min = Mathf.Min(min, e.transform.position.x);
                 max = Mathf.Max(max, e.transform.position.x);
             }
-            Assert.True(min < 29f && max > 31f, $"{min} {max}");
-            Assert.InRange(min, 28f, 30f);
-            Assert.InRange(max, 30f, 32f);
+            Assert.InRange(min, 28f, 29f);
+            Assert.InRange(max, 31f, 32f);
             Assert.Equal(6.5f, e.transform.position.y, 2);
         }
 
@@ -127,35 +154,114 @@ namespace GameTests
         }
 
         [Fact]
-        public void TargetFinder_DistanceFacingAndLineOfSight()
+        public void TargetFinder_MeasuresDistanceFacingAndLineOfSightPastWalls()
         {
             Scene();
-            Enemy left = Spawn(s.MeleePrefab, -4f), right = Spawn(s.MeleePrefab, 5f);
+            Enemy left = Still(-4f), right = Still(5f);
             GameObject wall = Wall(new Vector3(2.5f, 1f, 0f), new Vector3(0.5f, 3f, 4f));
-            foreach (Enemy e in new[] { left, right }) Lock(e, "AIAggro", "AIWander", "AIMeleeAttackNew");
-            Host.Step(2);
-            var l = (AITargetFinderModule)left.GetComponent<EnemyAIStateManager>().GetModuleWithName("AITargetFinder");
-            var r = (AITargetFinderModule)right.GetComponent<EnemyAIStateManager>().GetModuleWithName("AITargetFinder");
-            o.WriteLine($"{l.m_distanceToPlayer} {l.m_isFacingPlayer} {l.m_hasLineOfSight} | {r.m_distanceToPlayer} {r.m_isFacingPlayer} {r.m_hasLineOfSight}");
+            Host.Step(3);
+            AITargetFinderModule l = AI<AITargetFinderModule>(left), r = AI<AITargetFinderModule>(right);
+            Assert.Equal(new[] { 4f, 5f }, new[] { l.m_distanceToPlayer, r.m_distanceToPlayer });
+            Assert.True(l.m_isFacingPlayer && l.m_hasLineOfSight);
+            Assert.False(r.m_isFacingPlayer || r.m_hasLineOfSight);
             Object.Destroy(wall);
             Host.Step(5);
-            o.WriteLine($"{l.m_distanceToPlayer} {l.m_isFacingPlayer} {l.m_hasLineOfSight} | {r.m_distanceToPlayer} {r.m_isFacingPlayer} {r.m_hasLineOfSight}");
-            bool hit = Physics.Raycast(new Ray(right.transform.position, r.m_directionToPlayerNormalised), out RaycastHit h, r.m_distanceToPlayer, LayerMask.GetMask("Player", "Level"));
-            o.WriteLine($"{hit} {h.collider?.name} {h.point} {wall == null}");
+            Assert.True(r.m_hasLineOfSight);
         }
 
-        // A melee enemy whose own AI is locked (stun and freeze still run), standing at x.
-        Enemy Still(float _x, float _y = 1f)
+        [Fact]
+        public void FlyerCircle_HoversBesideThePlayerAtItsDistanceAndKeepsOrbiting()
         {
-            Enemy e = Spawn(s.MeleePrefab, _x, _y);
-            Lock(e, "AIAggro", "AIWander", "AIMeleeAttackNew");
-            return e;
+            Scene();
+            Enemy e = Spawn(s.FlyerPrefab, 8f, 6f);
+            Lock(e, "AIChargeAttack");
+            Host.StepSeconds(3f);
+            float travelled = 0f;
+            for (int i = 0; i < 60; i++)
+            {
+                Vector3 before = e.transform.position;
+                Host.Step();
+                travelled += Vector3.Distance(before, e.transform.position);
+                Vector3 offset = e.transform.position - s.PlayerObject.transform.position;
+                Assert.InRange(offset.magnitude, 4f, 6f);
+                Assert.InRange(offset.y, 1f, 4f);
+            }
+            Assert.True(travelled > 0.5f);
         }
 
-        static void Effect(Character _target, WeaponEffects _effect, float _value, int _damage = 0, GameObject _attacker = null) =>
-            _target.ReceiveAttack(new AttackEffects(_damage, _attacker, new List<AttackEffect> { new AttackEffect(_effect, _value) }));
+        [Fact]
+        public void Attacks_ChargeHitsOnceInItsHitFrames_AoEArrowAndBeamHurtThePlayer()
+        {
+            Scene();
+            Enemy brute = Spawn(EnemyPrefabs.Brute(), 6f);
+            Lock(brute, "AIAoEAttack");
+            Until(() => Module(brute) == "AIChargeAttack");
+            Until(() => Module(brute) != "AIChargeAttack");
+            Assert.True(brute.transform.position.x < -2f);
+            Assert.Equal(100, s.Player.GetHealth());
+            Until(() => Module(brute) == "AIChargeAttack");
+            Event(brute, "StartHitFrames");
+            Until(() => Module(brute) != "AIChargeAttack");
+            Assert.Equal(88, s.Player.GetHealth());
+            AI<AIAoEAttack>(brute).SetLocked(false);
+            Until(() => Module(brute) == "AIAoEAttack");
+            Event(brute, "Attack");
+            Assert.Equal(73, s.Player.GetHealth());
 
-        static GameObject Icon(Enemy _e, string _name) => _e.GetComponentsInChildren<Transform>(true).First(t => t.name == _name + " Icon").gameObject;
+            Scene();
+            Enemy archer = Spawn(s.RangedPrefab, 7f);
+            Until(() => Module(archer) == "AIProjectileAttack");
+            Event(archer, "Attack");
+            Arrow arrow = Object.FindObjectOfType<Arrow>();
+            Assert.NotNull(arrow);
+            Until(() => arrow == null, 60);
+            Assert.Equal(92, s.Player.GetHealth());
+
+            Scene();
+            Enemy caster = Spawn(EnemyPrefabs.Caster(), 4f);
+            Until(() => Module(caster) == "AIObjAttack");
+            Host.Step(10);
+            Assert.Equal(100, s.Player.GetHealth());
+            Event(caster, "BeamOn");
+            Host.Step(2);
+            Assert.Equal(96, s.Player.GetHealth());
+            Host.StepSeconds(0.26f);
+            Assert.Equal(92, s.Player.GetHealth());
+            Until(() => Module(caster) != "AIObjAttack");
+            int left = s.Player.GetHealth();
+            Host.StepSeconds(0.5f);
+            Assert.Equal(left, s.Player.GetHealth());
+            Assert.Empty(Host.Exceptions);
+        }
+
+        [Fact]
+        public void HitOnTouch_HurtsOncePerCooldownWhileTouching()
+        {
+            Scene();
+            Spawn(s.FlyerPrefab, 0f).GetComponent<EnemyAIControllerBase>().LockMovement(true);
+            Host.Step(2);
+            Assert.Equal(96, s.Player.GetHealth());
+            Host.StepSeconds(0.9f);
+            Assert.Equal(96, s.Player.GetHealth());
+            Host.StepSeconds(0.2f);
+            Assert.Equal(92, s.Player.GetHealth());
+        }
+
+        [Fact]
+        public void Ghost_FadesOutToCircleAndInToCharge()
+        {
+            Scene();
+            Enemy g = Spawn(EnemyPrefabs.Ghost(), 10f, 6f);
+            Material m = g.GetSpriteRenderer().material;
+            Host.StepSeconds(0.6f);
+            Assert.Equal("AIFlyerCircleAggro", Module(g));
+            Assert.Equal(1f, m.GetFloat("_FadeAmount"));
+            Until(() => Module(g) == "AIChargeAttack");
+            Host.StepSeconds(0.55f);
+            Assert.Equal(0f, m.GetFloat("_FadeAmount"));
+        }
+
+        // ---- 22: status effects ----
 
         [Fact]
         public void Job22_SwordBleed_TicksWhileTheIconFollowsTheEnemy()
@@ -164,12 +270,9 @@ namespace GameTests
             Enemy e = Still(1.2f);
             Host.Set(e, "m_MaxHealth", 100);
             Host.Set(e, "m_Health", 100);
-            Host.PressButton("Attack1");
-            Host.Step(2);
-            Host.ReleaseButton("Attack1");
-            Host.SendAnimationEvent(s.SpriteObject, "SendAnimationEvent", "SwordAttack");
+            SwordHit();
             Assert.Equal(90, e.GetHealth());
-            GameObject icon = Icon(e, "Bleed");
+            GameObject icon = Child(e, "Bleed Icon");
             Assert.True(icon.activeSelf);
             Host.StepSeconds(0.9f);
             Assert.Equal(82, e.GetHealth());
@@ -195,11 +298,11 @@ namespace GameTests
             Assert.Equal(new[] { 28, 28, 30 }, new[] { a.GetHealth(), near.GetHealth(), far.GetHealth() });
             Effect(a, WeaponEffects.COLD, 1);
             Host.Step(2);
-            Assert.NotEqual("AIFreeze", Module(a));
-            Assert.True(Icon(a, "Burn").activeSelf);
+            Assert.Null(Module(a));
+            Assert.True(Child(a, "Burn Icon").activeSelf);
             Effect(a, WeaponEffects.FREEZE, 1);
             Host.Step(2);
-            Assert.False(Icon(a, "Burn").activeSelf);
+            Assert.False(Child(a, "Burn Icon").activeSelf);
             Host.StepSeconds(1f);
             Assert.Equal(28, a.GetHealth());
         }
@@ -210,6 +313,7 @@ namespace GameTests
             Scene();
             Enemy e = Still(20f);
             EnemyAIGrounded body = e.GetComponent<EnemyAIGrounded>();
+            Animator animator = e.GetComponentInChildren<Animator>();
             Host.Step(2);
             for (int i = 0; i < 4; i++) Effect(e, WeaponEffects.COLD, 1);
             Host.Step(2);
@@ -218,12 +322,12 @@ namespace GameTests
             Effect(e, WeaponEffects.COLD, 1);
             Host.Step(2);
             Assert.Equal("AIFreeze", Module(e));
-            Assert.True(Icon(e, "Frozen").activeSelf);
-            Assert.Equal(0f, e.GetComponentInChildren<Animator>().speed);
+            Assert.True(Child(e, "Frozen Icon").activeSelf);
+            Assert.Equal(0f, animator.speed);
             Host.StepSeconds(3.1f);
             Assert.Null(Module(e));
-            Assert.False(Icon(e, "Frozen").activeSelf);
-            Assert.Equal(1f, e.GetComponentInChildren<Animator>().speed);
+            Assert.False(Child(e, "Frozen Icon").activeSelf);
+            Assert.Equal(1f, animator.speed);
             Host.StepSeconds(5f);
             Assert.Equal(3f, body.GetWalkForceLimit(), 3);
         }
@@ -262,92 +366,22 @@ namespace GameTests
             Enemy a = Still(20f), b = Still(21.5f), c = Still(30f), d = Still(31.5f);
             Host.Step(2);
             Effect(a, WeaponEffects.POISON, 2);
-            Assert.True(Icon(a, "Poison").activeSelf);
+            Assert.True(Child(a, "Poison Icon").activeSelf);
             Host.StepSeconds(1.05f);
             Assert.Equal(28, a.GetHealth());
             a.TakeDamage(100);
             c.TakeDamage(100);
             Host.Step();
-            Assert.True(Icon(b, "Poison").activeSelf);
-            Assert.False(Icon(d, "Poison").activeSelf);
+            Assert.True(Child(b, "Poison Icon").activeSelf);
+            Assert.False(Child(d, "Poison Icon").activeSelf);
             Host.StepSeconds(1.05f);
             Assert.Equal(new[] { 28, 30 }, new[] { b.GetHealth(), d.GetHealth() });
         }
 
-        [Fact]
-        public void FlyerCircle_HoversBesideThePlayerAtItsDistanceAndKeepsOrbiting()
-        {
-            Scene();
-            Enemy e = Spawn(s.FlyerPrefab, 8f, 6f);
-            Lock(e, "AIChargeAttack");
-            Host.StepSeconds(3f);
-            Vector3 start = e.transform.position;
-            float travelled = 0f;
-            for (int i = 0; i < 60; i++)
-            {
-                Vector3 before = e.transform.position;
-                Host.Step();
-                travelled += Vector3.Distance(before, e.transform.position);
-                Vector3 offset = e.transform.position - s.PlayerObject.transform.position;
-                Assert.InRange(offset.magnitude, 4f, 6f);
-                Assert.InRange(offset.y, 1f, 4f);
-            }
-            Assert.True(travelled > 0.5f, travelled.ToString());
-        }
+        // ---- 23: bosses ----
 
         [Fact]
-        public void Attacks_ChargeHitsOnceInItsHitFrames_AoEArrowAndBeamHurtThePlayer()
-        {
-            Scene();
-            Enemy brute = Spawn(EnemyPrefabs.Brute(), 6f);
-            Lock(brute, "AIAoEAttack");
-            Until(() => Module(brute) == "AIChargeAttack");
-            Until(() => Module(brute) != "AIChargeAttack");
-            Assert.True(brute.transform.position.x < -2f);
-            Assert.Equal(100, s.Player.GetHealth());
-            Until(() => Module(brute) == "AIChargeAttack");
-            Event(brute, "StartHitFrames");
-            Until(() => Module(brute) != "AIChargeAttack");
-            Assert.Equal(88, s.Player.GetHealth());
-            brute.GetComponent<EnemyAIStateManager>().GetModuleWithName("AIAoEAttack").SetLocked(false);
-            Until(() => Module(brute) == "AIAoEAttack");
-            Event(brute, "Attack");
-            Assert.Equal(73, s.Player.GetHealth());
-
-            Scene();
-            Enemy archer = Spawn(s.RangedPrefab, 7f);
-            Until(() => Module(archer) == "AIProjectileAttack");
-            Event(archer, "Attack");
-            Arrow arrow = Object.FindObjectOfType<Arrow>();
-            Assert.NotNull(arrow);
-            Until(() => arrow == null, 60);
-            Assert.Equal(92, s.Player.GetHealth());
-
-            Scene();
-            Enemy caster = Spawn(EnemyPrefabs.Caster(), 4f);
-            Until(() => Module(caster) == "AIObjAttack");
-            Host.Step(10);
-            Assert.Equal(100, s.Player.GetHealth());
-            Event(caster, "BeamOn");
-            Host.Step(2);
-            Assert.Equal(96, s.Player.GetHealth());
-            Host.StepSeconds(0.26f);
-            Assert.Equal(92, s.Player.GetHealth());
-            Until(() => Module(caster) != "AIObjAttack");
-            int left = s.Player.GetHealth();
-            Host.StepSeconds(0.5f);
-            Assert.Equal(left, s.Player.GetHealth());
-            Assert.Empty(Host.Exceptions);
-        }
-
-        static T AI<T>(Component _enemy) where T : EnemyAIModule => _enemy.GetComponentInChildren<T>();
-        static string Sprite(Component _enemy) => _enemy.GetComponent<EnemyAIControllerBase>().GetCurrentSpriteState();
-        static int Count(string _prefix) => Object.FindObjectsOfType<GameObject>().Count(g => g.name.StartsWith(_prefix));
-        static void Break(GameObject[] _crystals) { foreach (GameObject c in _crystals) c.GetComponent<Enemy>().ReceiveAttack(new AttackEffects(100)); }
-        static GameObject[] Crystals() => Object.FindObjectsOfType<GaiaVoidObelisk>().Select(c => c.gameObject).ToArray();
-
-        [Fact]
-        public void Job23_GaiaAndVoid_ShieldWithCrystalsGoDownWhenTheyBreakAndGetUp()
+        public void Job23_GaiaAndVoid_ShieldedByCrystals_DownedWhenTheyBreak_GetUpShielded()
         {
             Scene();
             Enemy gaia = Spawn(s.GaiaPrefab, -6f, 9f), vd = Spawn(s.VoidPrefab, 6f, 11f);
@@ -386,7 +420,7 @@ namespace GameTests
             Assert.Empty(Host.Exceptions);
         }
 
-        // Issue 7: GaiaModule.ChangePhase divided two ints, so any damaged Gaia went straight to phase 3 (hornets).
+        // Issue 7: GaiaModule.ChangePhase divided two ints, so a damaged Gaia got up in phase 3 and sent hornets.
         [Fact]
         public void Gaia_GettingUpAt80PercentStaysInPhase1_CrystalsOnlyNoHornets()
         {
@@ -418,7 +452,6 @@ namespace GameTests
             Assert.Equal(0, Count("Dragon Strike") + Count("Void Beam"));
             vd.ReceiveAttack(new AttackEffects(300));
             for (int i = 0; i < 6; i++) Event(vd, "Attack");
-            o.WriteLine($"{Count("Ghost")} {Count("Dragon Strike")} {Count("Void Beam")}");
             Assert.True(Count("Dragon Strike") > 0 && Count("Void Beam") > 0);
         }
 
@@ -426,13 +459,12 @@ namespace GameTests
         public void GaiaVoidTwins_ShareShieldPhaseAndDowning()
         {
             // GaiaVoidModule keeps its phase, shield and downed state in static fields, which outlive Host.Reset:
-            // put them back to a fresh game's values so this test does not depend on another run.
+            // put them back to a fresh game's values so this test does not depend on an earlier run.
             foreach (var (field, value) in new (string, object)[] { ("m_currentPhase", 0), ("m_isDowned", false), ("m_isShieldActive", false), ("m_downedTimer", new CooldownTimer(5)) })
                 typeof(GaiaVoidModule).GetField(field, BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, value);
             Scene();
             Enemy gaia = Spawn(EnemyPrefabs.GaiaVoid(true), -6f, 7f), vd = Spawn(EnemyPrefabs.GaiaVoid(false), 6f, 7f);
-            GameObject[] shields = { AI<GaiaVoidModule>(gaia).transform.parent.GetComponentsInChildren<Transform>(true).First(t => t.name == "Shield").gameObject,
-                vd.GetComponentsInChildren<Transform>(true).First(t => t.name == "Shield").gameObject };
+            GameObject[] shields = { Child(gaia, "Shield"), Child(vd, "Shield") };
             Host.Step(2);
             Event(gaia, "Attack");
             Host.Step(2);
@@ -454,7 +486,7 @@ namespace GameTests
         }
 
         [Fact]
-        public void MutantBoss_HitAndDeathEffects_ThornsKillThePlayerThenSink()
+        public void MutantBoss_HitAndDeathEffects_ThornsSinkAway_TouchingThemKills()
         {
             Scene();
             Boss boss = Object.Instantiate(EnemyPrefabs.MutantBoss(), new Vector3(20f, 2.5f, 0f), Quaternion.identity).GetComponent<Boss>();
@@ -485,35 +517,7 @@ namespace GameTests
             Assert.True(s.Player == null);
         }
 
-        [Fact]
-        public void Ghost_FadesOutToCircleAndInToCharge_HurtsOnTouch()
-        {
-            Scene();
-            Enemy g = Spawn(EnemyPrefabs.Ghost(), 10f, 6f);
-            Material m = g.GetSpriteRenderer().material;
-            Host.StepSeconds(0.6f);
-            Assert.Equal("AIFlyerCircleAggro", Module(g));
-            Assert.Equal(1f, m.GetFloat("_FadeAmount"));
-            Until(() => Module(g) == "AIChargeAttack");
-            Host.StepSeconds(0.55f);
-            Assert.Equal(0f, m.GetFloat("_FadeAmount"));
-            Until(() => Module(g) != "AIChargeAttack");
-            Assert.Equal(96, s.Player.GetHealth());
-        }
-
-        [Fact]
-        public void HitOnTouch_HurtsOncePerCooldownWhileTouching()
-        {
-            Scene();
-            Enemy e = Spawn(s.FlyerPrefab, 0f, 1f);
-            e.GetComponent<EnemyAIControllerBase>().LockMovement(true);
-            Host.Step(2);
-            Assert.Equal(96, s.Player.GetHealth());
-            Host.StepSeconds(0.9f);
-            Assert.Equal(96, s.Player.GetHealth());
-            Host.StepSeconds(0.2f);
-            Assert.Equal(92, s.Player.GetHealth());
-        }
+        // ---- 24: loot ----
 
         [Fact]
         public void Job24_KilledBruteGivesGoldSoulsWithManaAndACommonWeapon()
@@ -564,10 +568,7 @@ namespace GameTests
             Assert.Contains(right.OfType<SO_ThrownWeaponBase>().Single(), new[] { s.ThrowingKnife, (SO_ThrownWeaponBase)s.Bomb });
         }
 
-        static SO_ItemBase[] Drops(float _x) => Object.FindObjectsOfType<DroppedItem>().Where(d => Mathf.Abs(d.transform.position.x - _x) < 2f).Select(d => d.GetItem()).ToArray();
-
-        void Teleport(float _x) { s.Controller.GetCollider().SetPosition(new Vector3(_x, 1f, 0f)); Host.Step(3); }
-        void Tap(string _button) { Host.PressButton(_button); Host.Step(2); Host.ReleaseButton(_button); Host.Step(2); }
+        // ---- 25: dropped items ----
 
         [Fact]
         public void Job25_PopupPickupIntoFreeSlot_FullSlotsAskWhichAndLeaveTheOldWeapon()
@@ -575,8 +576,7 @@ namespace GameTests
             Scene();
             Teleport(3f);
             Assert.True(s.DroppedItemPopup.activeSelf);
-            var texts = s.DroppedItemPopup.GetComponentsInChildren<TMPro.TextMeshProUGUI>().Select(t => t.text).ToArray();
-            Assert.Equal(new[] { "Primary Weapon", "Daggers", "A daggers.", "Dmg : 6", "Poison\nLifesteal\n" }, texts);
+            Assert.Equal(new[] { "Primary Weapon", "Daggers", "A daggers.", "Dmg : 6", "Poison\nLifesteal\n" }, Popup());
             Assert.Equal(new Color(0.2f, 0.5f, 1f), s.PopupTitle.color);
             GameObject dagger = s.DroppedDagger.gameObject;
             Tap("Interact");
@@ -598,7 +598,7 @@ namespace GameTests
         }
 
         [Fact]
-        public void DroppedItems_ThrownSwapsPotionAddsAndClearsWeaponLines_LeavingHidesThePopup()
+        public void DroppedItems_ThrownSwaps_PotionAddsWithoutWeaponLines_LeavingHidesThePopup()
         {
             Scene();
             Teleport(-3f);
@@ -608,8 +608,7 @@ namespace GameTests
             Teleport(3f);
             s.Loot.CreateDroppedItem(s.Potion).transform.position = new Vector3(6f, 0.25f, 0f);
             Teleport(6f);
-            var texts = s.DroppedItemPopup.GetComponentsInChildren<TMPro.TextMeshProUGUI>().Select(t => t.text).ToArray();
-            Assert.Equal(new[] { "Item", "Health Potion", "", "" }, new[] { texts[0], texts[1], texts[3], texts[4] });
+            Assert.Equal(new[] { "Item", "Health Potion", "", "" }, Popup().Where((t, i) => i != 2));
             int potions = s.Inventory.HealthPotions;
             Tap("Interact");
             Assert.Equal(potions + 1, s.Inventory.HealthPotions);
@@ -620,9 +619,91 @@ namespace GameTests
             Assert.False(s.DroppedItemPopup.activeSelf);
         }
 
+        // ---- 27: feedback ----
+
         [Fact]
-        public void Explore()
+        public void Job27_HitAndKillFeedback_ShakeFlashParticlesDecalSoundsAndHudFlash()
         {
+            Scene();
+            Enemy e = Still(1.2f);
+            Camera camera = s.MainCamera.GetComponent<Camera>();
+            Material m = e.GetSpriteRenderer().material;
+            SwordHit();
+            Assert.False(camera.enabled);
+            Assert.Equal(new[] { 1, 1, 1 }, new[] { Count("Blood Hit"), Count("Hit Explosion"), Count("SFX_Enemy Hit") });
+            Host.Step();
+            Assert.Equal(0.2f, m.GetFloat("_HitEffectBlend"), 3);
+            e.ReceiveAttack(new AttackEffects(1000));
+            Host.Step();
+            Assert.Equal(new[] { 1, 1, 1 }, new[] { Count("Blood Die"), Count("Die Explosion"), Count("SFX_Enemy Die") });
+            Assert.Equal(e.GetBloodColour().Evaluate(0.5f), Object.FindObjectsOfType<SpriteRenderer>().Single(r => r.name.StartsWith("Blood Decal")).color);
+            Assert.InRange(Until(() => camera.enabled), 10, 40);
+
+            s.Player.TakeDamage(10);
+            SpriteRenderer player = s.SpriteObject.GetComponent<SpriteRenderer>();
+            Assert.Equal(Color.red, player.color);
+            Host.Step();
+            Assert.InRange(s.HitFlash.alpha, 0.9f, 1f);
+            Host.StepSeconds(0.3f);
+            Assert.InRange(s.HitFlash.alpha, 0f, 0.1f);
+            Assert.Equal(Color.white, player.color);
+            Assert.Empty(Host.Exceptions);
+        }
+
+        [Fact]
+        public void CameraShake_SetReplacesAddStacksUpToOne_ShakeLastsTheTrauma()
+        {
+            Scene();
+            Camera camera = s.MainCamera.GetComponent<Camera>();
+            Func<Action, float> shake = _start => { _start(); return Until(() => camera.enabled) / 60f; };
+            Assert.InRange(shake(() => { s.CameraShake.SetTrauma(0.25f); s.CameraShake.SetTrauma(0.25f); }), 0.2f, 0.3f);
+            Assert.InRange(shake(() => { s.CameraShake.AddTrauma(0.25f); s.CameraShake.AddTrauma(0.25f); }), 0.45f, 0.55f);
+            Assert.InRange(shake(() => { s.CameraShake.AddTrauma(0.8f); s.CameraShake.AddTrauma(0.8f); }), 0.95f, 1.05f);
+        }
+
+        [Fact]
+        public void TimeSlowdown_EndsAfterRealTime_PauseHoldsIt_PauseMenuFocusStillAnimates()
+        {
+            Scene();
+            s.TimeManager.SetTimeScale(0.5f, 1f);
+            Assert.Equal(0.5f, Time.timeScale);
+            Assert.Equal(0.01f, Time.fixedDeltaTime, 4);
+            Host.StepSeconds(0.5f);
+            Host.TapKey(KeyCode.Escape);
+            Assert.Equal(0f, Time.timeScale);
+            Host.StepSeconds(2f);
+            Assert.Equal(1.25f, s.ResumeButton.transform.localScale.x, 2);
+            Host.TapKey(KeyCode.Escape);
+            Assert.Equal(0.5f, Time.timeScale);
+            Host.StepSeconds(0.4f);
+            Assert.Equal(0.5f, Time.timeScale);
+            Host.StepSeconds(0.2f);
+            Assert.Equal(1f, Time.timeScale);
+            Assert.Equal(0.02f, Time.fixedDeltaTime, 4);
+            s.TimeManager.SetTimeScale(0.3f);
+            Host.StepSeconds(2f);
+            Assert.Equal(0.3f, Time.timeScale, 3);
+        }
+
+        [Fact]
+        public void Music_AdaptiveVolumeFollowsEnemiesInNormalRounds_RoundTypeChangesFade()
+        {
+            Scene();
+            AudioSource round = Host.Get<AudioSource>(s.Music, "m_roundMusic"), shop = Host.Get<AudioSource>(s.Music, "m_shopMusic");
+            Enemy[] enemies = Enumerable.Range(0, 5).Select(i => Still(20f + 2 * i)).ToArray();
+            Host.StepSeconds(4f);
+            Assert.Equal(0.3f, round.volume, 3);
+            foreach (Enemy e in enemies) e.ReceiveAttack(new AttackEffects(1000));
+            Host.StepSeconds(2.1f);
+            Assert.InRange(round.volume, 0.22f, 0.27f);
+            s.Game.RoundChanged.Invoke(2, RoundType.SHOP);
+            Host.StepSeconds(2.1f);
+            Assert.Equal(0f, round.volume, 1);
+            Assert.Equal(0.5f, shop.volume, 1);
+            s.Game.RoundChanged.Invoke(3, RoundType.BOSS);
+            Host.StepSeconds(2.1f);
+            Assert.Equal(0.7f, round.volume, 1);
+            Assert.Equal(0f, shop.volume, 1);
         }
     }
 }

@@ -179,10 +179,12 @@ namespace GameTests
         [Fact]
         public void Job29_GameOver_TotalsGoToBothBoardsAndRanksShow()
         {
-            SurvivalScene s = SurvivalScene.Build();
+            Menu();
             Account("ann", "Ann", 12, 300);
             Account(Me, "Neo", 0, 100);
-            LootLockerSDKManager.WhiteLabelLoginAndStartSession(Me, Me, false, r => LootLockerLogin.PlayerID = r.SessionResponse.player_id.ToString());
+            MetaMaskChain.Mint(MenuScene.SplicerContract, Me);
+            Connect();
+            SurvivalScene s = SurvivalScene.Build(true);
             Host.StepSeconds(1.5f);
             Assert.Equal(1, s.Game.GetCurrentRound());
             s.Inventory.AddSouls(30);

@@ -81,7 +81,7 @@ namespace GameTests
             Assert.Equal(1.01f, s.Scaling.GetDamageMultipler(), 4);
             Assert.True(Playing("Round"));
             Host.Step(5);
-            Assert.All(Enemies(), e => Assert.Equal(31, e.GetMaxHealth()));
+            Assert.All(Enemies(), e => Assert.Equal(31, e.GetHealth()));
             Host.StepSeconds(4f);
             Assert.Single(m_rounds);
 
@@ -133,12 +133,14 @@ namespace GameTests
             Assert.Equal(838, s.BossHealth.GetHealth());
             bool died = false;
             s.BossHealth.HasDied.AddListener(() => died = true);
-            bosses[0].TakeDamage(bosses[0].GetHealth());
-            bosses[1].TakeDamage(319);
+            Enemy gaia = bosses.First(b => b.name.StartsWith("Gaia")), voidBoss = bosses.First(b => b.name.StartsWith("Void"));
+            gaia.TakeDamage(319);
+            Assert.Equal(519, s.BossHealth.GetHealth());
+            voidBoss.TakeDamage(voidBoss.GetHealth());
             Assert.Equal(100, s.BossHealth.GetHealth());
             Assert.Equal(100f / 838f, s.BossHealth.GetHealthPercentage(), 4);
             Assert.False(died);
-            bosses[1].TakeDamage(100);
+            gaia.TakeDamage(100);
             Assert.True(died);
             Assert.Empty(Host.Exceptions);
         }

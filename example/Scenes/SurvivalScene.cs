@@ -57,9 +57,17 @@ public partial class SurvivalScene
     public LeaderboardSubmission Submission;
     public TextMeshProUGUI RoundReached, RoundRank, SoulsCollected, SoulsRank;
 
-    public static SurvivalScene Build()
+    // A fresh world, or, after the menu, the scene the menu loads (the backend, chain and wallet stay).
+    public static SurvivalScene Build(bool _afterMenu = false)
     {
-        Host.Reset();
+        if (_afterMenu)
+        {
+            Host.LoadScene();
+        }
+        else
+        {
+            Host.Reset();
+        }
         var s = new SurvivalScene();
         s.BuildAll();
         return s;

@@ -25,7 +25,7 @@ namespace LootLocker.Requests
         internal static Player s_Session, s_Guest;
 
         [System.Runtime.CompilerServices.ModuleInitializer]
-        internal static void Hook() { UnityEngine.Host.OnReset += Reset; }
+        internal static void Hook() { UnityEngine.Host.OnBackendReset += Reset; }
 
         // Clears accounts, players, sessions, leaderboards and messages.
         public static void Reset()

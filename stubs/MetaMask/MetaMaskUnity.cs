@@ -12,7 +12,7 @@ namespace MetaMask.Unity
         [System.Runtime.CompilerServices.ModuleInitializer]
         internal static void Hook()
         {
-            Host.OnReset += () =>
+            Host.OnBackendReset += () =>
             {
                 Instance.Wallet = new MetaMaskWallet();
                 MetaMaskChain.Reset();

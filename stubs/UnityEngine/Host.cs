@@ -10,11 +10,20 @@ namespace UnityEngine
     public static class Host
     {
         public static event Action OnReset;
+        // What lives outside the scenes (the game's backend, the chain, the wallet) clears on Reset, not on LoadScene.
+        public static event Action OnBackendReset;
 
         // Exceptions thrown by scripts during messages, coroutines and Invoke (Unity logs them and carries on).
         public static readonly List<Exception> Exceptions = new List<Exception>();
 
         public static void Reset()
+        {
+            LoadScene();
+            OnBackendReset?.Invoke();
+        }
+
+        // Clears the scene's objects and state, as loading another scene does.
+        public static void LoadScene()
         {
             Engine.Reset();
             Time.Reset();

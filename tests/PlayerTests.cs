@@ -334,7 +334,7 @@ namespace GameTests
             Assert.True(s.Player.IsImmune);
             Host.StepSeconds(0.1f);
             Assert.False(s.Player.IsImmune);
-            int roll = 2 + 24 + Until(() => State != "Roll");
+            int roll = 2 + 24 + Until(() => State != "Roll"); // frames since the press was seen
             Assert.InRange(roll * Frame, 0.48f, 0.55f);
             Host.StepSeconds(0.85f);
             Tap("Roll");
@@ -480,9 +480,9 @@ namespace GameTests
             Assert.Equal(15, e.GetHealth());
             Assert.True(knife == null);
             Assert.NotNull(Named("Knife Break(Clone)"));
-            Host.StepSeconds(0.75f);
-            Assert.InRange(s.ThrowCooldownFill.fillAmount, 0.45f, 0.55f);
-            Host.StepSeconds(0.8f);
+            Host.StepSeconds(0.25f);
+            Assert.InRange(s.ThrowCooldownFill.fillAmount, 0.72f, 0.78f);
+            Host.StepSeconds(1.3f);
             Tap("Throw");
             Assert.NotEqual("LowThrow", State);
             Host.StepSeconds(0.25f);

@@ -81,7 +81,7 @@ namespace GameTests
             Assert.Equal(1.01f, s.Scaling.GetDamageMultipler(), 4);
             Assert.True(Playing("Round"));
             Host.Step(5);
-            Assert.All(Enemies(), e => Assert.Equal(31, e.GetHealth()));
+            Assert.Equal(new[] { 31, 31 }, Enemies().Select(e => e.GetHealth()));
             Host.StepSeconds(4f);
             Assert.Single(m_rounds);
 

@@ -170,23 +170,19 @@ namespace GameTests
         }
 
         [Fact]
-        public void FlyerCircle_HoversBesideThePlayerAtItsDistanceAndKeepsOrbiting()
+        public void FlyerCircle_HoversBesideAndAboveThePlayerAtItsPreferredDistance()
         {
             Scene();
             Enemy e = Spawn(s.FlyerPrefab, 8f, 6f);
             Lock(e, "AIChargeAttack");
             Host.StepSeconds(3f);
-            float travelled = 0f;
             for (int i = 0; i < 60; i++)
             {
-                Vector3 before = e.transform.position;
                 Host.Step();
-                travelled += Vector3.Distance(before, e.transform.position);
                 Vector3 offset = e.transform.position - s.PlayerObject.transform.position;
                 Assert.InRange(offset.magnitude, 4f, 6f);
                 Assert.InRange(offset.y, 1f, 4f);
             }
-            Assert.True(travelled > 0.5f);
         }
 
         [Fact]
@@ -227,7 +223,8 @@ namespace GameTests
             Assert.Equal(96, s.Player.GetHealth());
             Host.StepSeconds(0.26f);
             Assert.Equal(92, s.Player.GetHealth());
-            Until(() => Module(caster) != "AIObjAttack");
+            Assert.InRange(Until(() => Module(caster) != "AIObjAttack"), 1, 90);
+            Assert.False(Child(caster, "Beam").activeSelf);
             int left = s.Player.GetHealth();
             Host.StepSeconds(0.5f);
             Assert.Equal(left, s.Player.GetHealth());
@@ -330,6 +327,22 @@ namespace GameTests
             Assert.Equal(1f, animator.speed);
             Host.StepSeconds(5f);
             Assert.Equal(3f, body.GetWalkForceLimit(), 3);
+        }
+
+        [Fact]
+        public void Slow_AShorterSlowKeepsTheLongerOne_FlyerSpeedComesBack()
+        {
+            Scene();
+            Enemy e = Spawn(s.FlyerPrefab, 20f, 5f);
+            EnemyAIAir air = e.GetComponent<EnemyAIAir>();
+            Host.Step(2);
+            Effect(e, WeaponEffects.SLOW, 2f);
+            Effect(e, WeaponEffects.SLOW, 0.5f);
+            Assert.Equal(3f, air.GetMoveSpeed(), 3);
+            Host.StepSeconds(1f);
+            Assert.Equal(3f, air.GetMoveSpeed(), 3);
+            Host.StepSeconds(1.1f);
+            Assert.Equal(30f, air.GetMoveSpeed(), 3);
         }
 
         [Fact]

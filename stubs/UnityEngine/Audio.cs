@@ -23,7 +23,9 @@ namespace UnityEngine
     public class AudioSource : Behaviour
     {
         public AudioClip clip;
-        public float volume = 1f, pitch = 1f;
+        public float pitch = 1f;
+        float m_Volume = 1f;
+        public float volume { get => m_Volume; set => m_Volume = Mathf.Clamp01(value); }
         public bool loop, ignoreListenerPause;
         [System.NonSerialized] bool m_Playing, m_Paused;
         [System.NonSerialized] float m_Time, m_OneShotLeft;

@@ -95,7 +95,7 @@ public static class SurvivalDemo
         Until(() => s.BossHealthBar.activeSelf);
         Say($"boss bar {s.BossHealthBar.activeSelf}, pool {s.BossHealth.GetHealth()}/{s.BossHealth.GetMaxHealth()}");
         Brawl(() => true);
-        Say($"player died, pool {s.BossHealth.GetHealth()}; game over {s.GameOverPanel.activeSelf}: '{s.RoundReached.text}', '{s.RoundRank.text}', '{s.SoulsCollected.text}', '{s.SoulsRank.text}'");
+        Say($"player died, pool {s.BossHealth.GetHealth()}; game over {s.GameOverPanel.activeSelf}, scores submitted {LootLocker.Requests.LootLockerSDKManager.CheckInitialized()}: '{s.RoundReached.text}', '{s.RoundRank.text}', '{s.SoulsCollected.text}', '{s.SoulsRank.text}'");
         Step(60 * 6);
         Say($"time scale {Time.timeScale}");
         Console.WriteLine($"[survival] script exceptions: {Host.Exceptions.Count}");

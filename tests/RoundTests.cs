@@ -80,6 +80,7 @@ namespace GameTests
             Assert.Equal(1.05f, s.Scaling.GetHealthMultipler(), 4);
             Assert.Equal(1.01f, s.Scaling.GetDamageMultipler(), 4);
             Assert.True(Playing("Round"));
+            Assert.True(Music(s, "m_roundMusic").isPlaying);
             Host.Step(5);
             Assert.Equal(new[] { 31, 31 }, Enemies().Select(e => e.GetHealth()));
             Host.StepSeconds(4f);
@@ -95,6 +96,7 @@ namespace GameTests
                 if (round == 4)
                 {
                     Assert.Equal(0.5f, Music(s, "m_shopMusic").volume, 1);
+                    Assert.True(Music(s, "m_shopMusic").isPlaying);
                     Assert.Equal(0f, Music(s, "m_roundMusic").volume, 1);
                 }
                 if (round == 5)

@@ -355,11 +355,12 @@ public partial class SurvivalScene
         return go;
     }
 
+    // Music and ambience loop and play on awake; a sound effect (not looping) is played from code.
     static AudioSource Source(GameObject _parent, string _name, bool _loop = true)
     {
         AudioSource source = Make.Object(_name, _parent).AddComponent<AudioSource>();
         source.clip = AudioClip.Create(_name, _loop ? 441000 : 11025, 1, 44100, false);
-        source.loop = _loop;
+        source.loop = source.playOnAwake = _loop;
         source.volume = 0.1f;
         return source;
     }

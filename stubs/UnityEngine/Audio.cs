@@ -27,6 +27,7 @@ namespace UnityEngine
         float m_Volume = 1f;
         public float volume { get => m_Volume; set => m_Volume = Mathf.Clamp01(value); }
         public bool loop, ignoreListenerPause;
+        public bool playOnAwake = true;
         [System.NonSerialized] bool m_Playing, m_Paused;
         [System.NonSerialized] float m_Time, m_OneShotLeft;
         [System.NonSerialized] double m_Stamp;
@@ -38,6 +39,9 @@ namespace UnityEngine
 
         public bool isPlaying { get { Advance(); return isActiveAndEnabled && ((m_Playing && !m_Paused) || m_OneShotLeft > 0f); } }
         public float time { get { Advance(); return m_Time; } set { Advance(); m_Time = value; } }
+
+        // Plays the clip when the source first wakes in an active object.
+        internal override void OnEngineAwake() { if (playOnAwake) Play(); }
 
         public void Play()
         {

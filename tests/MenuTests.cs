@@ -177,7 +177,7 @@ namespace GameTests
         }
 
         [Fact]
-        public void Job29_GameOver_TotalsGoToBothBoardsAndRanksShow()
+        public void Job29_GameOver_TotalsGoToBothBoardsAndRanksShow_MenuAfterListsThem()
         {
             Menu();
             Account("ann", "Ann", 12, 300);
@@ -193,6 +193,14 @@ namespace GameTests
             Assert.True(s.GameOverPanel.activeSelf);
             Assert.Equal("Highest Round Reached: 1|Rank: 2|Total Souls Collected: 130|Rank: 2",
                 string.Join("|", s.RoundReached.text, s.RoundRank.text, s.SoulsCollected.text, s.SoulsRank.text));
+            Assert.Empty(Host.Exceptions);
+
+            MenuScene m = MenuScene.Build(true);
+            Host.Step();
+            Click(m.LeaderboardsOption);
+            Assert.Equal(new[] { "1 Ann 12", "2 Neo 1" }, Rows(m.RoundBoard));
+            Assert.Equal(new[] { "1 Ann 300", "2 Neo 130" }, Rows(m.SoulsBoard));
+            Assert.Equal("1 Rank 2 130 Rank 2 Neo", string.Join(" ", m.RoundBest.text, m.RoundRank.text, m.SoulsBest.text, m.SoulsRank.text, m.BoardUserName.text));
             Assert.Empty(Host.Exceptions);
         }
 

@@ -69,10 +69,18 @@ public class MenuScene
 
     public static readonly Color StepReached = new Color(0.3f, 1f, 0.4f), StepNotReached = new Color(0.5f, 0.5f, 0.5f);
 
-    public static MenuScene Build()
+    // A fresh world, or, after a game, the scene the game loads (the backend, chain, wallet and statics stay).
+    public static MenuScene Build(bool _afterGame = false)
     {
-        Host.Reset();
-        LootLockerLogin.PlayerID = LootLockerLogin.PlayerName = null;
+        if (_afterGame)
+        {
+            Host.LoadScene();
+        }
+        else
+        {
+            Host.Reset();
+            LootLockerLogin.PlayerID = LootLockerLogin.PlayerName = null;
+        }
         var s = new MenuScene();
         GameObject root = s.Root = global::Build.Scene("MainMenu");
 

@@ -158,6 +158,24 @@ namespace GameTests
         }
 
         [Fact]
+        public void Login_MenuAgainAfterAGame_OnlyTheLoadedMenuLogsIn()
+        {
+            Menu();
+            SurvivalScene.Build(true);
+            MenuScene m = MenuScene.Build(true);
+            Host.Step();
+            Account(Me, "Neo");
+            MetaMaskChain.Mint(MenuScene.SplicerContract, Me);
+            using (var log = new Log())
+            {
+                Connect();
+                Assert.Single(log.Lines, l => l == "Log: Successfully logged in");
+            }
+            Assert.True(m.WelcomeScreen.activeSelf);
+            Assert.Empty(Host.Exceptions);
+        }
+
+        [Fact]
         public void Job29_MenuLeaderboards_TopTenInRankOrderAndPlayersBests()
         {
             MenuScene m = Menu();

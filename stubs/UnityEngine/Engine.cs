@@ -71,6 +71,8 @@ namespace UnityEngine
 
         internal static void Reset()
         {
+            // Unloading the scene destroys its objects: OnDisable and OnDestroy reach their scripts.
+            foreach (GameObject go in s_Scene.ToArray()) DestroyNow(go);
             foreach (GameObject go in s_Scene)
             {
                 go.m_IsDestroyed = true;

@@ -32,8 +32,11 @@ public class HomingMissile : MonoBehaviour
 
         if (m_target != null)
         {
-            Vector3 toTarget = (m_target.position - transform.position).normalized;
-            transform.up = Vector3.Lerp(transform.up, toTarget, m_turnSpeed * Time.deltaTime);
+            // Turns up to m_turnSpeed times the rate that would keep the target straight ahead, so the
+            // turning circle stays smaller than the distance and the target is reached from any heading.
+            Vector3 toTarget = m_target.position - transform.position;
+            float maxTurn = m_turnSpeed * m_speed * Time.deltaTime / toTarget.magnitude * Mathf.Rad2Deg;
+            transform.up = Quaternion.AngleAxis(Mathf.Clamp(Vector2.SignedAngle(transform.up, toTarget), -maxTurn, maxTurn), Vector3.forward) * transform.up;
         }
         transform.position += transform.up * m_speed * Time.deltaTime;
     }

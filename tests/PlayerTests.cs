@@ -296,9 +296,9 @@ namespace GameTests
                 Assert.False(m.enabled);
             }
             Host.StepSeconds(2.5f);
-            Assert.True(hits >= 2, $"{hits} hits");
-            Assert.Equal(500 - 8 * hits, e.GetHealth());
-            Assert.Equal(6 - hits, Object.FindObjectsOfType<HomingMissile>().Length);
+            Assert.Equal(6, hits);
+            Assert.Equal(500 - 8 * 6, e.GetHealth());
+            Assert.Empty(Object.FindObjectsOfType<HomingMissile>());
             Assert.Empty(Host.Exceptions);
         }
 

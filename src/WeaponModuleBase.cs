@@ -41,10 +41,15 @@ public abstract class WeaponModuleBase : GroundedControllerAbilityModule
 
     private void OnDestroy()
     {
-        // A replaced weapon stops listening, even if it went mid-attack.
+        // A replaced weapon stops listening; if it went mid-attack, that attack ends and the manager,
+        // whose current module is now gone, picks the next one.
         if (m_spriteAnimator != null)
         {
             m_spriteAnimator.AnimationEvent.RemoveListener(ReceiveAnimationEvent);
+        }
+        if (m_IsActive)
+        {
+            EndModule();
         }
     }
 

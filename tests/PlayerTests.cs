@@ -548,6 +548,22 @@ namespace GameTests
         }
 
         [Fact]
+        public void WeaponSlots_SwitchMidAttack_EndsTheAttack()
+        {
+            Scene();
+            s.Inventory.PickupWeapon(s.Dagger, 2);
+            Host.Step();
+            Tap("Attack2");
+            Assert.Equal(1.5f, s.PlayerAnimator.speed);
+            s.SwitchButton.onClick.Invoke();
+            Host.SetAxis("Horizontal", -1f);
+            Host.Step(5);
+            Assert.True(s.SpriteObject.transform.localScale.x < 0f);
+            Assert.Equal(1f, s.PlayerAnimator.speed);
+            Assert.Empty(Host.Exceptions);
+        }
+
+        [Fact]
         public void Job20_AbilityUnlocks_LevelStartLockTriggerAndBuyWithSouls()
         {
             Scene();

@@ -28,9 +28,9 @@ public class EnemyAISpriteAnimator : MonoBehaviour
             m_animator.Play(spriteState);
         }
 
-        // A positive z scale faces right, a negative one left.
+        // A positive x scale faces right, a negative one left, as for the player's sprite.
         Vector3 scale = transform.localScale;
-        scale.z = Mathf.Abs(scale.z) * (m_characterController.GetLastGoodVelocityDirection().x < 0 ? -1 : 1);
+        scale.x = Mathf.Abs(scale.x) * (m_characterController.GetLastGoodVelocityDirection().x < 0 ? -1 : 1);
         transform.localScale = scale;
     }
 
@@ -49,6 +49,6 @@ public class EnemyAISpriteAnimator : MonoBehaviour
 
     public float GetZScale()
     {
-        return transform.localScale.z;
+        return transform.localScale.x;
     }
 }

@@ -150,7 +150,7 @@ namespace GameTests
             Host.StepSeconds(4f);
             Assert.Equal(-6f, near.transform.position.x, 0);
             Assert.Equal(6f, far.transform.position.x, 0);
-            Assert.True(near.GetAnimator().GetZScale() > 0 && far.GetAnimator().GetZScale() < 0);
+            Assert.True(near.GetAnimator().transform.localScale.x > 0 && far.GetAnimator().transform.localScale.x < 0);
         }
 
         [Fact]

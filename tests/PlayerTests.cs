@@ -296,9 +296,9 @@ namespace GameTests
                 Assert.False(m.enabled);
             }
             Host.StepSeconds(2.5f);
-            Assert.True(hits >= 2, $"{hits} hits");
-            Assert.Equal(500 - 8 * hits, e.GetHealth());
-            Assert.Equal(6 - hits, Object.FindObjectsOfType<HomingMissile>().Length);
+            Assert.Equal(6, hits);
+            Assert.Equal(500 - 8 * 6, e.GetHealth());
+            Assert.Empty(Object.FindObjectsOfType<HomingMissile>());
             Assert.Empty(Host.Exceptions);
         }
 
@@ -544,6 +544,22 @@ namespace GameTests
             Until(() => State == "Idle");
             Tap("Attack2");
             Assert.Equal("Sword1", State);
+            Assert.Empty(Host.Exceptions);
+        }
+
+        [Fact]
+        public void WeaponSlots_SwitchMidAttack_EndsTheAttack()
+        {
+            Scene();
+            s.Inventory.PickupWeapon(s.Dagger, 2);
+            Host.Step();
+            Tap("Attack2");
+            Assert.Equal(1.5f, s.PlayerAnimator.speed);
+            s.SwitchButton.onClick.Invoke();
+            Host.SetAxis("Horizontal", -1f);
+            Host.Step(5);
+            Assert.True(s.SpriteObject.transform.localScale.x < 0f);
+            Assert.Equal(1f, s.PlayerAnimator.speed);
             Assert.Empty(Host.Exceptions);
         }
 

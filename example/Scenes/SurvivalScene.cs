@@ -133,7 +133,7 @@ public partial class SurvivalScene
 
         GameObject music = Make.Object("Music", Root);
         Music = Make.Add<MusicController>(music, "m_transitionTime", 1f, "m_roundMusic", Source(music, "Round Music"),
-            "m_bossMusic", Source(music, "Boss Music"), "m_shopMusic", Source(music, "Shop Music"));
+            "m_bossMusic", Source(music, "Boss Music", _volume: 0f), "m_shopMusic", Source(music, "Shop Music", _volume: 0f));
 
         Spawner = Make.Add<SurvivalSpawner>(Make.Object("Spawner", Root), "m_areaMin", new Vector2(-30f, 0f),
             "m_areaMax", new Vector2(30f, 14f), "m_groundEnemies", new[] { MeleePrefab, RangedPrefab }, "m_airEnemies", new[] { FlyerPrefab },
@@ -355,13 +355,14 @@ public partial class SurvivalScene
         return go;
     }
 
-    // Music and ambience loop and play on awake; a sound effect (not looping) is played from code.
-    static AudioSource Source(GameObject _parent, string _name, bool _loop = true)
+    // Music and ambience loop and play on awake (the music the controller fades in starts silent); a
+    // sound effect (not looping) is played from code.
+    static AudioSource Source(GameObject _parent, string _name, bool _loop = true, float _volume = 0.1f)
     {
         AudioSource source = Make.Object(_name, _parent).AddComponent<AudioSource>();
         source.clip = AudioClip.Create(_name, _loop ? 441000 : 11025, 1, 44100, false);
         source.loop = source.playOnAwake = _loop;
-        source.volume = 0.1f;
+        source.volume = _volume;
         return source;
     }
 

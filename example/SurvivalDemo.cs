@@ -69,6 +69,8 @@ public static class SurvivalDemo
         string time = s.TimeText.text;
         Step(120);
         Say($"shop {s.ShopUI.activeSelf}, HUD time {time} -> {s.TimeText.text}, shop music {Host.Get<AudioSource>(s.Music, "m_shopMusic").volume:0.00}");
+        s.ShopButtons[1].onClick.Invoke();
+        Say($"{s.ShopButtons[1].name}: HUD gold {s.GoldText.text}, souls {s.SoulsText.text}, {Slots()}");
         // On the breakable slab: jump, Jump again with Move down; then a swing from the air.
         WalkTo(8f);
         Tap("Jump", 8);

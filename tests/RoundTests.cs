@@ -222,6 +222,22 @@ namespace GameTests
         }
 
         [Fact]
+        public void Shop_BuyTakesRarityScaledGoldIntoASlot_UnpaidChangesNothing()
+        {
+            SurvivalScene s = Quiet();
+            s.Inventory.AddSouls(10);
+            s.ShopButtons[0].onClick.Invoke();
+            Assert.Equal(500 - 40 * 2, s.Inventory.Gold);
+            SO_EquippedWeaponBase bought = s.Inventory.GetEquippedWeapon2();
+            Assert.Equal("Frost Edge", bought.GetItemName());
+            Assert.NotSame(s.LegendarySword, bought);
+            s.ShopButtons[0].onClick.Invoke();
+            Assert.Equal(420, s.Inventory.Gold);
+            Assert.Same(bought, s.Inventory.GetEquippedWeapon2());
+            Assert.Empty(Host.Exceptions);
+        }
+
+        [Fact]
         public void Job04_Pause_EscapeTogglesMenuTimeAudioCursor_ClosesWeaponSelect()
         {
             SurvivalScene s = Quiet();

@@ -35,7 +35,7 @@ public partial class SurvivalScene
     public CanvasGroup HitFlash;
     public PauseMenuInventory PauseInventory;
     public Button ResumeButton, SwitchButton;
-    public Button[] BuyButtons, InspectButtons;
+    public Button[] BuyButtons, InspectButtons, ShopButtons;
     public Shop Shop;
     public WeaponSelectMenu WeaponSelect;
     public DroppedItemUI DroppedItemUI;
@@ -302,6 +302,13 @@ public partial class SurvivalScene
         Text(ShopUI, "Continue").text = "Press F to continue";
         ShopUI.SetActive(false);
         Shop = Make.Add<Shop>(shop, "m_shopUI", ShopUI);
+        SO_ItemBase[] wares = { LegendarySword, Bow, Potion };
+        ShopButtons = new Button[wares.Length];
+        for (int i = 0; i < wares.Length; i++)
+        {
+            ShopButtons[i] = Make.Object("Buy " + wares[i].GetItemName(), ShopUI).AddComponent<Button>();
+            ShopButtons[i].onClick.AddPersistentListener(Shop, "BuyItem", wares[i]);
+        }
 
         GameObject boss = Make.Object("Boss Health", canvas);
         BossHealthBar = Make.Object("Boss Health Bar", boss);

@@ -45,7 +45,8 @@ public static class SurvivalDemo
         Tap("Jump", 20);
         Say($"jump: y {Pos.y:0.00}");
         Step(40);
-        Pause(false);
+        s.Inventory.AddSouls(25); // the host's shortcut: souls enough for Slide, which unlocks Roll
+        Pause(0, false);
 
         Fight("Attack1", 3, 8);
         Fight("Attack2", 5, 10);
@@ -89,7 +90,7 @@ public static class SurvivalDemo
         Step(17);
         Host.ReleaseButton("Swing");
         Step(30);
-        Pause(true);
+        Pause(1, true);
         Host.TapKey(KeyCode.F);
         Step(2);
         Say($"F: shop shown {s.ShopUI.activeSelf}");
@@ -222,14 +223,14 @@ public static class SurvivalDemo
         }
     }
 
-    // Escape, then clicks: inspect slot 2, buy Slide, maybe switch weapons.
-    static void Pause(bool _switch)
+    // Escape, then clicks: inspect slot 2, buy an ability, maybe switch weapons.
+    static void Pause(int _ability, bool _switch)
     {
         Escape();
         s.InspectButtons[1].onClick.Invoke();
-        s.BuyButtons[0].onClick.Invoke();
+        s.BuyButtons[_ability].onClick.Invoke();
         if (_switch) s.SwitchButton.onClick.Invoke();
-        Say($"inspect 2: '{s.InspectorTitle.text}', buy Slide with {s.Inventory.Souls} souls: button {s.BuyButtons[0].gameObject.activeSelf}, {Slots()}");
+        Say($"inspect 2: '{s.InspectorTitle.text}', {s.BuyButtons[_ability].name} with {s.Inventory.Souls} souls: button {s.BuyButtons[_ability].gameObject.activeSelf}, {Slots()}");
         Escape();
     }
 

@@ -175,6 +175,11 @@ public class GroundedCharacterController : CharacterControllerBase
         return gravity;
     }
 
+    public float GetJumpVelocity()
+    {
+        return m_JumpVelocity;
+    }
+
     public float GetDragConstant()
     {
         return m_DragConstant;

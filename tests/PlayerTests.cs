@@ -327,6 +327,7 @@ namespace GameTests
         public void Job15_Roll_SpeedImmunityAndCooldownFromItsEnd()
         {
             Scene();
+            s.Roll.SetLocked(false);
             Tap("Roll");
             Assert.Equal("Roll", State);
             Assert.Equal(16f, Vel.x, 0);
@@ -349,6 +350,7 @@ namespace GameTests
         public void Roll_OpposingInputEndsItOnlyAfterTheMinimumLength()
         {
             Scene();
+            s.Roll.SetLocked(false);
             Tap("Roll");
             Host.SetAxis("Horizontal", -1f);
             int frames = 2 + Until(() => State != "Roll");
@@ -419,6 +421,7 @@ namespace GameTests
         public void Priorities_RollBeatsSword_StunPreemptsAPoundThatCannotEnd()
         {
             Scene();
+            s.Roll.SetLocked(false);
             Tap("Attack1");
             Tap("Roll");
             Assert.Equal("Roll", State);
@@ -553,7 +556,7 @@ namespace GameTests
             Scene();
             Assert.True(s.GroundPound.IsLocked());
             Assert.True(s.Swing.IsLocked());
-            Assert.False(s.Roll.IsLocked());
+            Assert.True(s.Roll.IsLocked());
             Host.SetAxis("Horizontal", -1f);
             Until(() => Pos.x < -4.6f);
             Host.SetAxis("Horizontal", 0f);
@@ -575,6 +578,26 @@ namespace GameTests
             Assert.False(s.BuyButtons[3].gameObject.activeSelf);
             Assert.False(locked[3].activeSelf);
             Assert.True(input[3].activeSelf);
+            Assert.Empty(Host.Exceptions);
+        }
+
+        [Fact]
+        public void BuyDoubleJumpAndSlide_OneMoreJumpInTheAirNotTwo_Rolls()
+        {
+            Scene();
+            s.Inventory.AddSouls(50);
+            s.BuyButtons[0].onClick.Invoke();
+            s.BuyButtons[1].onClick.Invoke();
+            Tap("Roll");
+            Assert.Equal("Roll", State);
+            Host.StepSeconds(1f);
+            Tap("Jump");
+            Host.Step(10);
+            Tap("Jump");
+            Assert.InRange(Vel.y, 13f, 15f);
+            Host.Step(20);
+            Tap("Jump");
+            Assert.True(Vel.y < 0f, $"velocity {Vel}");
             Assert.Empty(Host.Exceptions);
         }
     }

@@ -5,6 +5,7 @@ using System.Collections.Generic;
 using System.Linq;
 using TMPro;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Xunit;
 using Object = UnityEngine.Object;
@@ -13,7 +14,7 @@ namespace GameTests
 {
     public class RoundTests
     {
-        static readonly Color Common = new Color(0.7f, 0.7f, 0.7f), Rare = new Color(0.2f, 0.5f, 1f), Legendary = new Color(1f, 0.6f, 0.1f);
+        static readonly Color Common = new Color(0.7f, 0.7f, 0.7f), Epic = new Color(0.6f, 0.2f, 0.9f), Legendary = new Color(1f, 0.6f, 0.1f);
 
         readonly List<(int, RoundType)> m_rounds = new List<(int, RoundType)>();
 
@@ -464,9 +465,9 @@ namespace GameTests
             Assert.Equal("Dmg : 25", Text("m_weaponDamage").text);
             Assert.Equal("Cold\nStun\n", Text("m_weaponPassives").text);
             Assert.Equal(-230f, inspector.transform.localPosition.x);
-            s.PauseInventory.InspectWeapon(s.Bomb);
-            Assert.Equal("Bomb", Text("m_itemTitle").text);
-            Assert.Equal(Rare, Text("m_itemTitle").color);
+            s.BuyButtons[1].GetComponent<UIHover>().OnPointerEnter(new PointerEventData(EventSystem.current));
+            Assert.Equal("Double Jump", Text("m_itemTitle").text);
+            Assert.Equal(Epic, Text("m_itemTitle").color);
             Assert.Equal("", Text("m_weaponPassives").text);
             Assert.Equal(230f, inspector.transform.localPosition.x);
 

@@ -129,7 +129,7 @@ public partial class SurvivalScene
             "m_primaryWeapons", new SO_EquippedWeaponBase[] { Sword, LegendarySword, Dagger, Bow, MultishotBow },
             "m_magicWeapons", new SO_EquippedWeaponBase[] { FireBlast, MagicBlast, CrystalRaise },
             "m_thrownWeapons", new SO_ThrownWeaponBase[] { ThrowingKnife, Bomb }, "m_potions", new[] { Potion });
-        StartLock = Make.Add<LevelStartAbilityLock>(gm, "m_Character", Controller, "m_List", List(true, "GroundPound", "Swing"));
+        StartLock = Make.Add<LevelStartAbilityLock>(gm, "m_Character", Controller, "m_List", List(true, "Roll", "DoubleJump", "GroundPound", "Swing"));
 
         GameObject music = Make.Object("Music", Root);
         Music = Make.Add<MusicController>(music, "m_transitionTime", 1f, "m_roundMusic", Source(music, "Round Music"),
@@ -209,6 +209,7 @@ public partial class SurvivalScene
             "m_GroundAttackBoxHalfExtents", new Vector3(3f, 1f, 1f), "m_KnockDownPower", 8f, "m_LayerMask", _enemy,
             "m_LevelLayerMask", Make.Mask("Level"), "m_FireEffectPS", Fx("Ground Pound Fire"),
             "m_airSFX", Make.Sound("Pound Air"), "m_poundSFX", Make.Sound("Pound"));
+        Make.Add<DoubleJumpModule>(modules, "m_ModuleName", "DoubleJump", "m_Priority", 5);
         Swing = Make.Add<SwingModule>(modules, "m_ModuleName", "Swing", "m_Priority", 4, "m_AttackSpherePosOffset", new Vector3(0.5f, 0f, 0f),
             "m_swingSpeed", 14f, "m_swingRange", 12f, "m_maxYVelInfluence", 5f, "m_initialSwingAngle", new Vector2(1f, 1f),
             "m_lineRenderer", Make.Object("Rope", PlayerObject).AddComponent<LineRenderer>(), "m_lineRendererInterp", 10f,
@@ -291,6 +292,7 @@ public partial class SurvivalScene
         for (int i = 0; i < 4; i++)
         {
             BuyButtons[i].onClick.AddPersistentListener(PauseInventory, "BuyAbility", unlocks[i]);
+            Host.Get<UnityEngine.Events.UnityEvent>(Make.Add<UIHover>(buy[i]), "m_onHover").AddPersistentListener(PauseInventory, "InspectWeapon", unlocks[i]);
             InspectButtons[i].onClick.AddPersistentListener(PauseInventory, "InspectWeapon", i + 1);
         }
         SwitchButton.onClick.AddPersistentListener(Inventory, "SwitchPrimaryWeapons");

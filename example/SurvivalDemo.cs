@@ -45,7 +45,8 @@ public static class SurvivalDemo
         Tap("Jump", 20);
         Say($"jump: y {Pos.y:0.00}");
         Step(40);
-        Pause(false);
+        s.Inventory.AddSouls(25); // the host's shortcut: souls enough for Slide, which unlocks Roll
+        Pause(0, false);
 
         Fight("Attack1", 3, 8);
         Fight("Attack2", 5, 10);
@@ -69,6 +70,8 @@ public static class SurvivalDemo
         string time = s.TimeText.text;
         Step(120);
         Say($"shop {s.ShopUI.activeSelf}, HUD time {time} -> {s.TimeText.text}, shop music {Host.Get<AudioSource>(s.Music, "m_shopMusic").volume:0.00}");
+        s.ShopButtons[1].onClick.Invoke();
+        Say($"{s.ShopButtons[1].name}: HUD gold {s.GoldText.text}, souls {s.SoulsText.text}, {Slots()}");
         // On the breakable slab: jump, Jump again with Move down; then a swing from the air.
         WalkTo(8f);
         Tap("Jump", 8);
@@ -87,7 +90,7 @@ public static class SurvivalDemo
         Step(17);
         Host.ReleaseButton("Swing");
         Step(30);
-        Pause(true);
+        Pause(1, true);
         Host.TapKey(KeyCode.F);
         Step(2);
         Say($"F: shop shown {s.ShopUI.activeSelf}");
@@ -220,14 +223,14 @@ public static class SurvivalDemo
         }
     }
 
-    // Escape, then clicks: inspect slot 2, buy Slide, maybe switch weapons.
-    static void Pause(bool _switch)
+    // Escape, then clicks: inspect slot 2, buy an ability, maybe switch weapons.
+    static void Pause(int _ability, bool _switch)
     {
         Escape();
         s.InspectButtons[1].onClick.Invoke();
-        s.BuyButtons[0].onClick.Invoke();
+        s.BuyButtons[_ability].onClick.Invoke();
         if (_switch) s.SwitchButton.onClick.Invoke();
-        Say($"inspect 2: '{s.InspectorTitle.text}', buy Slide with {s.Inventory.Souls} souls: button {s.BuyButtons[0].gameObject.activeSelf}, {Slots()}");
+        Say($"inspect 2: '{s.InspectorTitle.text}', {s.BuyButtons[_ability].name} with {s.Inventory.Souls} souls: button {s.BuyButtons[_ability].gameObject.activeSelf}, {Slots()}");
         Escape();
     }
 

@@ -45,14 +45,13 @@ public static class SurvivalDemo
         Tap("Jump", 20);
         Say($"jump: y {Pos.y:0.00}");
         Step(40);
-        s.Inventory.AddSouls(25); // the host's shortcut: souls enough for Slide, which unlocks Roll
         Pause(0, false);
 
         Fight("Attack1", 3, 8);
         Fight("Attack2", 5, 10);
         Fight("Throw", 1, 50);
         Tap("Roll", 3);
-        Say($"roll: immune {s.Player.IsImmune}, speed {s.Controller.GetCollider().GetVelocity().x:0.0}");
+        Say($"roll: locked {s.Roll.IsLocked()}, immune {s.Player.IsImmune}, speed {s.Controller.GetCollider().GetVelocity().x:0.0}");
         WalkTo(13f);
         Tap("Interact");
         Say($"slots full: weapon select {s.WeaponSelect.gameObject.activeSelf}, time scale {Time.timeScale}");

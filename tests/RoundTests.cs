@@ -237,6 +237,10 @@ namespace GameTests
             s.ShopButtons[0].onClick.Invoke();
             Assert.Equal(420, s.Inventory.Gold);
             Assert.Same(bought, s.Inventory.GetEquippedWeapon2());
+            s.Inventory.AddSouls(10);
+            s.ShopButtons[0].onClick.Invoke();
+            DroppedItem dropped = Object.FindObjectsOfType<DroppedItem>().Single(d => d.GetItem() == bought);
+            Assert.Equal(s.Inventory.transform.position, dropped.transform.root.position);
             Assert.Empty(Host.Exceptions);
         }
 

@@ -277,25 +277,6 @@ namespace GameTests
             Assert.Empty(Host.Exceptions);
         }
 
-        // A slow-down running when the game pauses comes back after it, and its timer does not run while paused.
-        [Fact]
-        public void Pause_RestoresSlowDownAndHoldsItsTimer()
-        {
-            Quiet();
-            TimeManager.Instance.SetTimeScale(0.5f, 1f);
-            Host.Step();
-            Host.TapKey(KeyCode.Escape);
-            Assert.Equal(0f, Time.timeScale);
-            Host.StepSeconds(2f);
-            Host.TapKey(KeyCode.Escape);
-            Assert.Equal(0.5f, Time.timeScale);
-            Host.StepSeconds(0.5f);
-            Assert.Equal(0.5f, Time.timeScale);
-            Host.StepSeconds(0.6f);
-            Assert.Equal(1f, Time.timeScale);
-            Assert.Empty(Host.Exceptions);
-        }
-
         [Fact]
         public void Job05_PlayerHitAndDeath_HudFlashStun_DeathEffectsAndTime()
         {

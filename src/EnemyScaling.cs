@@ -60,7 +60,7 @@ public class EnemyScaling : Singleton<EnemyScaling>
 
         byte[] jsonToSend = new System.Text.UTF8Encoding().GetBytes(newBody);
 
-        UnityWebRequest request = new UnityWebRequest(url, "POST");
+        using UnityWebRequest request = new UnityWebRequest(url, "POST");
         request.uploadHandler = new UploadHandlerRaw(jsonToSend);
         request.downloadHandler = new DownloadHandlerBuffer();
         request.SetRequestHeader("Content-Type", "application/json");

@@ -20,7 +20,7 @@ namespace UnityEngine.Networking
 
     // Sends a real HTTP request with HttpClient (10 s timeout). The request runs to its end inside
     // SendWebRequest, so a coroutine yielding the operation resumes on the next frame.
-    public class UnityWebRequest
+    public class UnityWebRequest : System.IDisposable
     {
         public enum Result { InProgress, Success, ConnectionError, ProtocolError, DataProcessingError }
 
@@ -71,5 +71,8 @@ namespace UnityEngine.Networking
             }
             return new UnityWebRequestAsyncOperation { isDone = true };
         }
+
+        // Unity frees the request's native buffers here; the stand-in holds none.
+        public void Dispose() { }
     }
 }

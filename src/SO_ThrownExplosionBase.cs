@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using UnityEngine;
 
 [System.Serializable, CreateAssetMenu(fileName = "ThrownExplosion", menuName = "ScriptableObjects/ThrownObj/Explosion", order = 1)]
@@ -14,12 +15,14 @@ public class SO_ThrownExplosionBase : SO_ThrownWeaponBase
         // still hit.
         var hits = Physics.OverlapSphere(_originObject.transform.position, m_explosionRadius, m_damageLayerMask, QueryTriggerInteraction.Collide);
 
-        // One attack is built and passed to every enemy in range.
+        // One attack is built and passed once to every enemy in range, however many of its
+        // colliders the sphere finds.
         var attackPower = new AttackEffects(GetWeaponDamage(), _originObject, AttackEffects);
+        var hitEnemies = new HashSet<Enemy>();
 
         foreach (Collider col in hits)
         {
-            if (col.TryGetComponent(out Enemy enemy))
+            if (col.TryGetComponent(out Enemy enemy) && hitEnemies.Add(enemy))
             {
                 enemy.ReceiveAttack(attackPower);
             }

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using UnityEngine;
 
 public class ThrowableItem : MonoBehaviour
@@ -7,6 +8,8 @@ public class ThrowableItem : MonoBehaviour
     private SO_ThrownWeaponBase m_thrownItem;
 
     private GameObject m_trailObject;
+    // Objects already struck, so an object with several colliders sets off the effect once.
+    private HashSet<GameObject> m_hitObjects = new HashSet<GameObject>();
 
     public void Throw(float _XDirection, SO_ThrownWeaponBase _thrownItem)
     {
@@ -23,7 +26,7 @@ public class ThrowableItem : MonoBehaviour
 
     private void OnTriggerEnter(Collider other)
     {
-        if (!m_triggerLayerMask.Contains(other.gameObject.layer)) return;
+        if (!m_triggerLayerMask.Contains(other.gameObject.layer) || !m_hitObjects.Add(other.gameObject)) return;
 
         m_trailObject.transform.parent = null;
         Destroy(m_trailObject, 3);

@@ -509,6 +509,7 @@ namespace GameTests
             Assert.True(knife == null);
 
             Enemy a = Foe(10.5f, 1f, 100), b = Foe(12.5f, 1f, 100), far = Foe(16f, 1f, 100);
+            a.gameObject.AddComponent<BoxCollider>().isTrigger = true;
             s.Inventory.PickupAbility(s.Bomb);
             Host.StepSeconds(2f);
             Tap("Throw");

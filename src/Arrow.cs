@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using UnityEngine;
 
 public class Arrow : MonoBehaviour
@@ -28,6 +29,8 @@ public class Arrow : MonoBehaviour
 
     Vector3 m_initalDirection;
     Vector3 m_currentVelocity;
+    // Enemies already hit, so one with several colliders takes the arrow once.
+    HashSet<Enemy> m_hitEnemies = new HashSet<Enemy>();
 
     public void SetPiercingArrow(bool _isPiercing)
     {
@@ -117,7 +120,7 @@ public class Arrow : MonoBehaviour
         if (m_playerArrow)
         {
             // Hit enemy
-            if (other.TryGetComponent<Enemy>(out Enemy _enemy))
+            if (other.TryGetComponent<Enemy>(out Enemy _enemy) && m_hitEnemies.Add(_enemy))
             {
                 _enemy.ReceiveAttack(m_attackEffects);  
 

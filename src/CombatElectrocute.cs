@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using UnityEngine;
 
 public class CombatElectrocute : CombatEffectBase
@@ -38,10 +39,11 @@ public class CombatElectrocute : CombatEffectBase
         LayerMask layerMask = LayerMask.GetMask("Enemy");
         Collider[] colliders = Physics.OverlapSphere(m_character.transform.position, m_electricDamageRadius, layerMask);
 
+        var hitEnemies = new HashSet<Enemy>();
         foreach (var col in colliders)
         {
             if (col.gameObject == m_character.gameObject) continue;
-            if (col.TryGetComponent<Enemy>(out Enemy enemy))
+            if (col.TryGetComponent<Enemy>(out Enemy enemy) && hitEnemies.Add(enemy))
             {
                 enemy.TakeDamagePercent(m_nearbyElectricDamage);
             }

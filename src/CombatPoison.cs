@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using UnityEngine;
 
 public class CombatPoison : CombatEffectBase
@@ -73,9 +74,10 @@ public class CombatPoison : CombatEffectBase
         Instantiate(m_poisonExplosionPSPrefab, transform.position, Quaternion.identity);
         var attackEffect = new AttackEffect(WeaponEffects.POISON, m_deathExplosionStacksToGive, Vector3.zero);
 
+        var hitEnemies = new HashSet<Enemy>();
         foreach (var col in colliders)
         {
-            if (col.TryGetComponent<Enemy>(out Enemy enemy))
+            if (col.TryGetComponent<Enemy>(out Enemy enemy) && hitEnemies.Add(enemy))
             {
                 enemy.ReceiveAttackEffect(attackEffect, 0, null);
             }

@@ -36,9 +36,10 @@ public class SO_CrystalRaiseDefault : SO_EquippedWeaponBase
 
         Collider[] hits = Physics.OverlapSphere(_characterController.transform.position + attackOffset, m_AttackSphereRadius, _layerMask, QueryTriggerInteraction.Collide);
         AttackEffects attackEffects = new AttackEffects(GetWeaponDamage(), _characterController.gameObject, AttackEffects);
+        var hitCharacters = new HashSet<Character>();
         foreach (Collider hit in hits)
         {
-            if (hit.TryGetComponent(out Character character))
+            if (hit.TryGetComponent(out Character character) && hitCharacters.Add(character))
             {
                 character.ReceiveAttack(attackEffects);
             }

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using UnityEngine;
 
 [System.Serializable]
@@ -13,9 +14,10 @@ public class SO_DaggerDefault : SO_EquippedWeaponBase
     {
         Collider[] hits = Physics.OverlapSphere(_characterController.transform.position + _attackSpherePosOffset, _attackSphereRadius, _layerMask, QueryTriggerInteraction.Collide);
         AttackEffects attackEffects = new AttackEffects(GetWeaponDamage(), _characterController.gameObject, AttackEffects);
+        var hitCharacters = new HashSet<Character>();
         foreach (Collider hit in hits)
         {
-            if (hit.TryGetComponent(out Character character))
+            if (hit.TryGetComponent(out Character character) && hitCharacters.Add(character))
             {
                 character.ReceiveAttack(attackEffects);
             }

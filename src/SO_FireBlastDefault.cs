@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using UnityEngine;
 
 [CreateAssetMenu(fileName = "FireBlast", menuName = "ScriptableObjects/Weapon/FireBlast/Default", order = 1)]
@@ -10,9 +11,10 @@ public class SO_FireBlastDefault : SO_EquippedWeaponBase
     {
         Collider[] hits = Physics.OverlapBox(_attackBoxPosPosition, _attackBoxSize / 2, Quaternion.identity, _layerMask, QueryTriggerInteraction.Collide);
         AttackEffects attackEffects = new AttackEffects(GetWeaponDamage(), _characterController.gameObject, AttackEffects);
+        var hitCharacters = new HashSet<Character>();
         foreach (Collider hit in hits)
         {
-            if (hit.TryGetComponent(out Character character))
+            if (hit.TryGetComponent(out Character character) && hitCharacters.Add(character))
             {
                 character.ReceiveAttack(attackEffects);
             }

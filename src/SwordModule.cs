@@ -160,7 +160,7 @@ public class SwordModule : WeaponModuleBase
             Vector2 newVel = m_ControlledCollider.GetVelocity();
             newVel.x = (m_StartSpeed/2) * (m_CurrentAttackDirection > 0.0f ? 1.0f : -1.0f);
             newVel.y = 0.0f;
-            m_ControlledCollider.SetVelocity(Vector3.zero);
+            m_ControlledCollider.SetVelocity(newVel);
         }
 
         // Every attack started in the air stops the character in place.

@@ -20,7 +20,7 @@ public class WeaponSlot : AbilityModule
 
     private void EquipWeapon(SO_EquippedWeaponBase _weapon)
     {
-        if (m_equippedWeaponModule) Destroy(m_equippedWeaponModule);
+        if (m_equippedWeaponModule) Destroy(m_equippedWeaponModule.gameObject);
         // The prefab must be a WeaponModuleBase or the cast throws. The new module is parented
         // under this slot.
         m_equippedWeaponModule = Instantiate((WeaponModuleBase)_weapon.GetWeaponAbilityObject().m_AbilityModulePrefab, transform);

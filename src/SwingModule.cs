@@ -59,8 +59,9 @@ public class SwingModule : GroundedControllerAbilityModule
         Vector2 swingAngle = m_initialSwingAngle;
         swingAngle.x *= m_directionMultiplier;
 
-        // Without a level hit, the anchor uses whatever m_swingDistance currently holds. Only the
-        // raycast below writes it.
+        // Without a level hit, the anchor sits at the full swing range; the raycast below shortens
+        // it to the level it hits.
+        m_swingDistance = m_swingRange;
         m_swingPoint = startPos + swingAngle.normalized * m_swingDistance;
 
         RaycastHit hitInfo;
@@ -158,7 +159,7 @@ public class SwingModule : GroundedControllerAbilityModule
 
         lastPos += lineDir * m_lineRendererInterp * Time.deltaTime;
 
-        m_lineRenderer.SetPosition(0, startPos);
+        m_lineRenderer.SetPosition(0, lastPos);
     }
 
     void TryKnockBack()

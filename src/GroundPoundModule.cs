@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using UnityEngine;
 
 public class GroundPoundModule : GroundedControllerAbilityModule
@@ -35,8 +36,8 @@ public class GroundPoundModule : GroundedControllerAbilityModule
         newVel.y = -m_StartSpeed;
         newVel.x = 0;
         m_ControlledCollider.SetVelocity(newVel);
-        // The starting knock-up deals zero damage and, unlike the landing box, also hits trigger
-        // colliders.
+        // The starting knock-up deals the knock-down damage and, unlike the landing box, also hits
+        // trigger colliders.
         KnockDownEnemies();
         // Re-armed on each start so the landing hit fires once, on the first grounded physics
         // step.
@@ -117,12 +118,15 @@ public class GroundPoundModule : GroundedControllerAbilityModule
     void KnockDownEnemies()
     {
         Vector3 attackPos = m_AttackSpherePosOffset;
+        attackPos.x = m_CharacterController.GetLastGoodVelocityDirection().x > 0 ? attackPos.x : -attackPos.x;
         Collider[] enemies = Physics.OverlapSphere(m_CharacterController.transform.position + attackPos, m_AttackSphereRadius, m_LayerMask, QueryTriggerInteraction.Collide);
+        var hitObjects = new HashSet<GameObject>();
         foreach (Collider collider in enemies)
         {
+            if (!hitObjects.Add(collider.gameObject)) continue;
             if (collider.TryGetComponent(out HealthComponent component))
             {
-                component.TakeDamage(0);
+                component.TakeDamage(m_KnockDownDamage);
             }
             if (collider.TryGetComponent(out EnemyAIGrounded enemyAI))
             {
@@ -144,8 +148,10 @@ public class GroundPoundModule : GroundedControllerAbilityModule
         Instantiate(m_FireEffectPS, m_CharacterController.transform.position, Quaternion.identity);
         // OverlapBox takes half extents; the gizmo doubles them to draw the full box.
         Collider[] enemies = Physics.OverlapBox(m_CharacterController.transform.position + m_GroundAttackBoxOffset, m_GroundAttackBoxHalfExtents, Quaternion.identity, m_LayerMask);
+        var hitObjects = new HashSet<GameObject>();
         foreach (Collider collider in enemies)
         {
+            if (!hitObjects.Add(collider.gameObject)) continue;
             if (collider.TryGetComponent(out HealthComponent component))
             {
                 component.TakeDamage(100);

@@ -73,8 +73,10 @@ public class AIProjectileAttackModule : EnemyAIModule
     private void SpawnProjectile()
     {
         float side = m_CharacterController.GetLastGoodVelocityDirection().x > 0 ? 1 : -1;
+        Vector3 spawnOffset = m_projectileSpawnOffset;
+        spawnOffset.x *= side;
 
-        GameObject _arrow = Instantiate(m_projectilePrefab, m_CharacterController.transform.position + m_projectileSpawnOffset, Quaternion.Euler(0, 0, 90 * side));
+        GameObject _arrow = Instantiate(m_projectilePrefab, m_CharacterController.transform.position + spawnOffset, Quaternion.Euler(0, 0, 90 * side));
         _arrow.GetComponent<Arrow>().SetInitialDirection(Vector3.right * side);
         _arrow.GetComponent<Arrow>().m_attackEffects = m_attackEffects;
     }

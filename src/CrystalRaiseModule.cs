@@ -89,7 +89,7 @@ public class CrystalRaiseModule : WeaponModuleBase {
     public override bool IsApplicable()
     {
         if (!m_IsActive)
-            return AbilityInputJustPressed() && m_Player.GetMana() > m_manaCost;
+            return AbilityInputJustPressed() && m_Player.GetMana() >= m_manaCost;
 
         return m_CurrentAttackLeft > 0;
     }

@@ -63,13 +63,13 @@ public class MagicBlastModule : WeaponModuleBase
     }
 
     /// <summary>
-    /// Starting needs mana strictly above the cost, so mana equal to the cost is not enough.
+    /// Starting needs mana at least equal to the cost.
     /// </summary>
     public override bool IsApplicable()
     {
         return m_IsActive
             ? m_CurrentAttackLeft > 0.0f
-            : AbilityInputJustPressed() && m_Player.GetMana() > m_manaCost;
+            : AbilityInputJustPressed() && m_Player.GetMana() >= m_manaCost;
     }
 
     public override string GetSpriteState()

@@ -139,6 +139,7 @@ namespace GameTests
         {
             Scene();
             Tap("Attack1");
+            Assert.InRange(Vel.x, 2f, 5f);
             float start = Time.time - 2 * Frame;
             Until(() => State != "Sword1");
             Assert.Equal("Idle", State);
@@ -443,6 +444,12 @@ namespace GameTests
             s.Swing.SetLocked(false);
             Enemy e = Foe(7f, 5f, 100);
             LineRenderer rope = s.PlayerObject.GetComponentInChildren<LineRenderer>();
+            s.PlayerObject.transform.position = new Vector3(0f, 10f, 0f);
+            Host.PressButton("Swing");
+            Host.Step(2);
+            Assert.Equal(12f, Vector2.Distance(rope.GetPosition(1), Pos), 1);
+            Host.ReleaseButton("Swing");
+            Host.Step(2);
             for (int swing = 1; swing <= 2; swing++)
             {
                 s.PlayerObject.transform.position = new Vector3(0f, 5f, 0f);
@@ -543,6 +550,7 @@ namespace GameTests
             Assert.Same(s.Dagger, s.Inventory.GetEquippedWeapon1());
             Assert.IsType<DaggerModule>(s.Slot1.GetComponentsInChildren<WeaponModuleBase>().Single());
             Assert.IsType<SwordModule>(s.Slot2.GetComponentsInChildren<WeaponModuleBase>().Single());
+            Assert.Equal(new[] { 1, 1 }, new[] { s.Slot1.transform.childCount, s.Slot2.transform.childCount });
             Tap("Attack1");
             Assert.Equal("Dagger1", State);
             Until(() => State == "Idle");

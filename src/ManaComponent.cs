@@ -32,7 +32,7 @@ public class ManaComponent : MonoBehaviour
 
     public virtual void AddMana(int _amount)
     {
-        if (Empty || _amount == 0)
+        if (_amount == 0)
         {
             return;
         }

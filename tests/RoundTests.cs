@@ -358,6 +358,7 @@ namespace GameTests
         }
 
         // The clamp lifts negative mana to zero and caps at max; UseMana takes the full cost while above zero only.
+        // A ManaComponent refills from zero.
         [Fact]
         public void Mana_ClampedBothEnds_UseManaBlockedAtZero()
         {
@@ -371,6 +372,11 @@ namespace GameTests
             Assert.Equal(-20f, p.GetMana());
             p.AddMana(1);
             Assert.Equal(0f, p.GetMana());
+
+            ManaComponent m = new GameObject("Mana").AddComponent<ManaComponent>();
+            Host.Set(m, "m_MaxMana", 10);
+            m.AddMana(4);
+            Assert.Equal(4f, m.GetMana());
         }
 
         [Fact]

@@ -38,7 +38,7 @@ public class MusicController : MonoBehaviour
                 StartCoroutine(FadeMusic(m_roundMusic, 0f, 1f));
                 break;
             case RoundType.BOSS:
-                StartCoroutine(FadeMusic(m_roundMusic, 0f, 1f));
+                StartCoroutine(FadeMusic(m_bossMusic, 0f, 1f));
                 break;
             case RoundType.SHOP:
                 StartCoroutine(FadeMusic(m_shopMusic, 0f, 1f));
@@ -53,7 +53,7 @@ public class MusicController : MonoBehaviour
 
                 break;
             case RoundType.BOSS:
-                StartCoroutine(FadeMusic(m_roundMusic, 0.7f, 2f));
+                StartCoroutine(FadeMusic(m_bossMusic, 0.7f, 2f));
                 break;
             case RoundType.SHOP:
                 StartCoroutine(FadeMusic(m_shopMusic, 0.5f, 2f));

@@ -715,8 +715,13 @@ namespace GameTests
             Assert.Equal(0.5f, shop.volume, 1);
             s.Game.RoundChanged.Invoke(3, RoundType.BOSS);
             Host.StepSeconds(2.1f);
-            Assert.Equal(0.7f, round.volume, 1);
+            AudioSource boss = Host.Get<AudioSource>(s.Music, "m_bossMusic");
+            Assert.Equal(0.7f, boss.volume, 1);
+            Assert.Equal(0f, round.volume, 1);
             Assert.Equal(0f, shop.volume, 1);
+            s.Game.RoundChanged.Invoke(4, RoundType.NORMAL);
+            Host.StepSeconds(1.1f);
+            Assert.Equal(0f, boss.volume, 1);
         }
     }
 }

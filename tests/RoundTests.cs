@@ -102,7 +102,8 @@ namespace GameTests
                 }
                 if (round == 5)
                 {
-                    Assert.Equal(0.7f, Music(s, "m_roundMusic").volume, 1);
+                    Assert.Equal(0.7f, Music(s, "m_bossMusic").volume, 1);
+                    Assert.Equal(0f, Music(s, "m_roundMusic").volume, 1);
                     Assert.Equal(0f, Music(s, "m_shopMusic").volume, 1);
                 }
             }

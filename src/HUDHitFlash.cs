@@ -26,7 +26,7 @@ public class HUDHitFlash : MonoBehaviour
     }
 
     /// <summary>
-    /// Fades alpha linearly from 1 toward 0 over m_flashTime; at 0.2 s and 60 fps that is about 12
+    /// Fades alpha linearly from 1 to 0 over m_flashTime; at 0.2 s and 60 fps that is about 12
     /// frames.
     /// </summary>
     IEnumerator Flash()
@@ -41,6 +41,6 @@ public class HUDHitFlash : MonoBehaviour
 
             yield return null;
         }
-
+        m_canvasGroup.alpha = 0f;
     }
 }

@@ -293,7 +293,7 @@ namespace GameTests
             Assert.Same(s.Stunned, s.Abilities.GetCurrentModule());
             Host.StepSeconds(0.3f);
             Assert.Equal(original, sprite.color);
-            Assert.True(s.HitFlash.alpha < 0.1f);
+            Assert.Equal(0f, s.HitFlash.alpha);
             Assert.NotSame(s.Stunned, s.Abilities.GetCurrentModule());
 
             s.Player.ReceiveAttack(new AttackEffects(95));

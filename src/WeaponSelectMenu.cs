@@ -29,7 +29,7 @@ public class WeaponSelectMenu : MonoBehaviour
             gameObject.SetActive(false);
             SurvivalGameManager.Instance.PlayPause();
         }
-        if (m_playerInput.GetButton("Attack2").m_WasJustPressed)
+        else if (m_playerInput.GetButton("Attack2").m_WasJustPressed)
         {
             m_newWeapon.PickupWeaponToSlot(2);
             gameObject.SetActive(false);

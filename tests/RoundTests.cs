@@ -275,6 +275,14 @@ namespace GameTests
             Assert.False(s.WeaponSelect.gameObject.activeSelf);
             Assert.False(s.PauseMenu.activeSelf);
             Assert.Equal(1f, Time.timeScale);
+
+            s.Game.SetupWeaponSelectMenu(s.DroppedBow);
+            Host.PressButton("Attack1");
+            Host.PressButton("Attack2");
+            Host.Step();
+            Assert.Same(s.Dagger, s.Inventory.GetEquippedWeapon2());
+            Assert.False(s.PauseMenu.activeSelf);
+            Assert.Equal(1f, Time.timeScale);
             Assert.Empty(Host.Exceptions);
         }
 

@@ -11,9 +11,9 @@ public class UIAnimMove : MonoBehaviour
 
     private void Start()
     {
-        // Captured once in Start: local position for a RectTransform, world position otherwise.
-        // Reverse returns here.
-        m_startPosition = GetComponent<RectTransform>() ? GetComponent<RectTransform>().localPosition : transform.position;
+        // Captured once in Start: anchored position for a RectTransform (what its tween moves), world
+        // position otherwise. Reverse returns here.
+        m_startPosition = GetComponent<RectTransform>() ? GetComponent<RectTransform>().anchoredPosition3D : transform.position;
     }
 
     public void Move()

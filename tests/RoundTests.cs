@@ -388,6 +388,27 @@ namespace GameTests
             Assert.Equal(4f, m.GetMana());
         }
 
+        // A UI element anchored away from its parent's pivot moves and reverses by its anchored position.
+        [Fact]
+        public void UIAnimMove_ReverseReturnsToTheAnchoredStart()
+        {
+            Quiet();
+            RectTransform panel = new GameObject("Panel").AddComponent<RectTransform>(), rect = new GameObject("Move").AddComponent<RectTransform>();
+            panel.sizeDelta = new Vector2(400f, 200f);
+            rect.SetParent(panel, false);
+            rect.anchorMin = rect.anchorMax = Vector2.zero;
+            rect.anchoredPosition = new Vector2(10f, 20f);
+            UIAnimMove move = rect.gameObject.AddComponent<UIAnimMove>();
+            Host.Set(move, "m_endPosition", new Vector3(10f, 120f, 0f));
+            Host.Step();
+            move.Move();
+            Host.StepSeconds(0.3f);
+            Assert.Equal(new Vector2(10f, 120f), rect.anchoredPosition);
+            move.Reverse();
+            Host.StepSeconds(0.3f);
+            Assert.Equal(new Vector2(10f, 20f), rect.anchoredPosition);
+        }
+
         [Fact]
         public void Job07_HealthPotion_Heals50WhenHurt()
         {

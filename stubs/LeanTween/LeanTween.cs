@@ -135,10 +135,10 @@ public static class LeanTween
         return Add(_gameObject, _time, () => t.position, v => t.position = v, _to);
     }
 
-    // UI elements move their anchored position (the local position in this stand-in).
+    // UI elements move their anchored position.
     public static LTDescr move(RectTransform _rectTransform, Vector3 _to, float _time)
     {
-        return Add(_rectTransform.gameObject, _time, () => _rectTransform.localPosition, v => _rectTransform.localPosition = v, _to);
+        return Add(_rectTransform.gameObject, _time, () => _rectTransform.anchoredPosition3D, v => _rectTransform.anchoredPosition3D = v, _to);
     }
 
     public static LTDescr moveY(GameObject _gameObject, float _to, float _time)

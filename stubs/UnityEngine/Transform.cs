@@ -116,9 +116,15 @@ namespace UnityEngine
         }
     }
 
+    // The anchored position is the pivot's offset from the anchor point: the point between the anchors (weighted by
+    // the pivot) in the parent's rect, which spans the parent's sizeDelta around its pivot.
     public class RectTransform : Transform
     {
         public Vector2 sizeDelta;
-        public Vector2 anchoredPosition { get => m_LocalPosition; set => m_LocalPosition = new Vector3(value.x, value.y, m_LocalPosition.z); }
+        public Vector2 anchorMin = new Vector2(0.5f, 0.5f), anchorMax = new Vector2(0.5f, 0.5f), pivot = new Vector2(0.5f, 0.5f);
+        public Vector2 anchoredPosition { get => anchoredPosition3D; set => anchoredPosition3D = new Vector3(value.x, value.y, m_LocalPosition.z); }
+        public Vector3 anchoredPosition3D { get => m_LocalPosition - AnchorPoint(); set => m_LocalPosition = value + AnchorPoint(); }
+
+        Vector3 AnchorPoint() => m_Parent is RectTransform p ? (anchorMin + (anchorMax - anchorMin) * pivot - p.pivot) * p.sizeDelta : Vector2.zero;
     }
 }

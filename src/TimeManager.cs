@@ -8,6 +8,7 @@ public class TimeManager : MonoBehaviour
     private bool m_isGamePaused = false;
     private float m_originalFixedDeltaTime;
     private float m_timeScaleBeforePause;
+    private float m_restingTimeScale = 1f; // What a timed slowdown returns to: 1, or the game over's scale
     private Coroutine m_timeCoroutine;
 
     private void Awake()
@@ -56,7 +57,7 @@ public class TimeManager : MonoBehaviour
             yield return null;
         }
 
-        Time.timeScale = 1f;
+        Time.timeScale = m_restingTimeScale;
         Time.fixedDeltaTime = m_originalFixedDeltaTime;
         m_timeCoroutine = null;
     }
@@ -75,9 +76,9 @@ public class TimeManager : MonoBehaviour
 
     private IEnumerator GameOver()
     {
-        Time.timeScale = 0.1f;
+        Time.timeScale = m_restingTimeScale = 0.1f;
         yield return new WaitForSecondsRealtime(5);
-        Time.timeScale = 0f;
+        Time.timeScale = m_restingTimeScale = 0f;
     }
 
     private void OnDisable()

@@ -8,6 +8,12 @@ public class UIIncreaseNumber : MonoBehaviour
     [SerializeField] private int m_increaseBy;
     [SerializeField] private string m_prefix;
     public Color m_flashColor;
+    private Color m_normalColor;
+
+    private void Awake()
+    {
+        m_normalColor = GetComponent<TextMeshProUGUI>().color;
+    }
 
     public void Increase()
     {
@@ -18,9 +24,8 @@ public class UIIncreaseNumber : MonoBehaviour
 
     IEnumerator Flash()
     {
-        Color normalColor = GetComponent<TextMeshProUGUI>().color;
         GetComponent<TextMeshProUGUI>().color = m_flashColor;
         yield return new WaitForSeconds(0.1f);
-        GetComponent<TextMeshProUGUI>().color = normalColor;
+        GetComponent<TextMeshProUGUI>().color = m_normalColor;
     }
 }

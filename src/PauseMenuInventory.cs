@@ -43,8 +43,8 @@ public class PauseMenuInventory : MonoBehaviour
     
     private void SetupIcon(Image _image, Image _spriteBG, SO_ItemBase _item)
     {
-        // A missing or destroyed item tests false, and the slot keeps its previous sprite.
-        _image.sprite = _item ? _item.GetItemUISprite() : _image.sprite;
+        // A missing or destroyed item tests false, and the slot shows no sprite.
+        _image.sprite = _item ? _item.GetItemUISprite() : null;
         // With no item, the background takes the icon image's colour.
         _spriteBG.color = _item ? DroppedItemUI.Instance.GetRarityColour(_item.GetItemRarity()) : _image.color;
     }

@@ -102,7 +102,8 @@ namespace GameTests
                 }
                 if (round == 5)
                 {
-                    Assert.Equal(0.7f, Music(s, "m_roundMusic").volume, 1);
+                    Assert.Equal(0.7f, Music(s, "m_bossMusic").volume, 1);
+                    Assert.Equal(0f, Music(s, "m_roundMusic").volume, 1);
                     Assert.Equal(0f, Music(s, "m_shopMusic").volume, 1);
                 }
             }
@@ -274,6 +275,14 @@ namespace GameTests
             Assert.False(s.WeaponSelect.gameObject.activeSelf);
             Assert.False(s.PauseMenu.activeSelf);
             Assert.Equal(1f, Time.timeScale);
+
+            s.Game.SetupWeaponSelectMenu(s.DroppedBow);
+            Host.PressButton("Attack1");
+            Host.PressButton("Attack2");
+            Host.Step();
+            Assert.Same(s.Dagger, s.Inventory.GetEquippedWeapon2());
+            Assert.False(s.PauseMenu.activeSelf);
+            Assert.Equal(1f, Time.timeScale);
             Assert.Empty(Host.Exceptions);
         }
 
@@ -292,7 +301,7 @@ namespace GameTests
             Assert.Same(s.Stunned, s.Abilities.GetCurrentModule());
             Host.StepSeconds(0.3f);
             Assert.Equal(original, sprite.color);
-            Assert.True(s.HitFlash.alpha < 0.1f);
+            Assert.Equal(0f, s.HitFlash.alpha);
             Assert.NotSame(s.Stunned, s.Abilities.GetCurrentModule());
 
             s.Player.ReceiveAttack(new AttackEffects(95));
@@ -358,6 +367,7 @@ namespace GameTests
         }
 
         // The clamp lifts negative mana to zero and caps at max; UseMana takes the full cost while above zero only.
+        // A ManaComponent refills from zero.
         [Fact]
         public void Mana_ClampedBothEnds_UseManaBlockedAtZero()
         {
@@ -371,6 +381,32 @@ namespace GameTests
             Assert.Equal(-20f, p.GetMana());
             p.AddMana(1);
             Assert.Equal(0f, p.GetMana());
+
+            ManaComponent m = new GameObject("Mana").AddComponent<ManaComponent>();
+            Host.Set(m, "m_MaxMana", 10);
+            m.AddMana(4);
+            Assert.Equal(4f, m.GetMana());
+        }
+
+        // A UI element anchored away from its parent's pivot moves and reverses by its anchored position.
+        [Fact]
+        public void UIAnimMove_ReverseReturnsToTheAnchoredStart()
+        {
+            Quiet();
+            RectTransform panel = new GameObject("Panel").AddComponent<RectTransform>(), rect = new GameObject("Move").AddComponent<RectTransform>();
+            panel.sizeDelta = new Vector2(400f, 200f);
+            rect.SetParent(panel, false);
+            rect.anchorMin = rect.anchorMax = Vector2.zero;
+            rect.anchoredPosition = new Vector2(10f, 20f);
+            UIAnimMove move = rect.gameObject.AddComponent<UIAnimMove>();
+            Host.Set(move, "m_endPosition", new Vector3(10f, 120f, 0f));
+            Host.Step();
+            move.Move();
+            Host.StepSeconds(0.3f);
+            Assert.Equal(new Vector2(10f, 120f), rect.anchoredPosition);
+            move.Reverse();
+            Host.StepSeconds(0.3f);
+            Assert.Equal(new Vector2(10f, 20f), rect.anchoredPosition);
         }
 
         [Fact]

@@ -96,7 +96,7 @@ public class AIChargeAttackModule : EnemyAIModule
 
     public override bool IsApplicable()
     {
-        return (m_ControlledCollider.IsGrounded() ^ !m_requireGrounded) &&
+        return (m_ControlledCollider.IsGrounded() || !m_requireGrounded) &&
                m_AttackCooldown.IsComplete &&
                m_targetFinder.m_distanceToPlayer < m_AttackRange &&
                m_targetFinder.m_isFacingPlayer;
@@ -121,7 +121,7 @@ public class AIChargeAttackModule : EnemyAIModule
             Player _p;
             if (hit.TryGetComponent(out _p) == false)
             {
-                return;
+                continue;
             }
 
             _p.ReceiveAttack(m_attackEffects);

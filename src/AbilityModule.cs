@@ -65,7 +65,7 @@ public class AbilityModule : MonoBehaviour
     public void SetLocked(bool a_Locked)
     {
         m_IsLocked = a_Locked;
-        if (!a_Locked)
+        if (!a_Locked && !m_IsActive)
             ResetState();
     }
 

@@ -68,8 +68,8 @@ public class EnemyAIModule : MonoBehaviour
     {
         m_IsLocked = a_Locked;
 
-        // Unlocking resets the module to inactive.
-        if (!a_Locked)
+        // Unlocking resets an idle module; a running module stays active.
+        if (!a_Locked && !m_IsActive)
             ResetState();
     }
 

@@ -73,7 +73,7 @@ public class Arrow : MonoBehaviour
     void Update()
     {
         // Apply drag
-        m_currentVelocity.x -= Time.deltaTime * m_drag;
+        m_currentVelocity.x -= Time.deltaTime * m_drag * Mathf.Sign(m_currentVelocity.x);
 
         // Apply gravity
         m_currentVelocity.y -= Time.deltaTime * m_gravity;

@@ -98,7 +98,7 @@ public class AIFreezeModule : EnemyAIModule
         SetProperties(m_innerOutlineOriginal, m_colorRampOriginal, m_greyScaleOriginal, false);
 
         if (m_materialAnimCoroutine != null) StopCoroutine(m_materialAnimCoroutine);
-        m_materialAnimCoroutine = StartCoroutine(FreezeMaterial(0.0f));
+        m_materialAnimCoroutine = null;
     }
 
     private void Freeze(float _length)

@@ -15,6 +15,7 @@ public class Boss : HealthComponent
     public GameObject m_soul;
     protected GameObject m_player;
     public SpriteRenderer m_spriteRenderer;
+    private Color m_originalSpriteColour;
 
     protected override void Awake()
     {
@@ -24,6 +25,7 @@ public class Boss : HealthComponent
         DamageTaken.AddListener(TakeDamage);
 
         m_player = GameObject.FindGameObjectWithTag("Player");
+        m_originalSpriteColour = m_spriteRenderer.color;
     }
 
     private void Die()
@@ -66,9 +68,8 @@ public class Boss : HealthComponent
     private IEnumerator DamageSpriteColorAnimation()
     {
         float flashTime = 0.05f;
-        Color originalColour = m_spriteRenderer.color;
-        // The sprite starts fully red and lerps back to the colour captured at the start of this
-        // hit over 0.05 s.
+        Color originalColour = m_originalSpriteColour;
+        // The sprite starts fully red and lerps back to the colour captured at Awake over 0.05 s.
         m_spriteRenderer.color = Color.red;
         while (flashTime > 0)
         {

@@ -18,6 +18,7 @@ public class AIObjAttack : EnemyAIModule
     [SerializeField] private UnityEvent OnExitModule;
 
     private AITargetFinderModule m_targetFinder;
+    private bool m_hasEnded = false;
 
     public override void InitModule(EnemyAIControllerBase a_CharacterControllerBase)
     {
@@ -33,10 +34,15 @@ public class AIObjAttack : EnemyAIModule
 
         m_ControlledCollider?.UpdateContextInfo();
         m_AttackLength.SetLastUse();
+        m_hasEnded = false;
     }
 
     protected override void EndModuleImpl()
     {
+        // Runs once per attack: when its length is over, or when the state manager ends it first.
+        if (m_hasEnded) { return; }
+        m_hasEnded = true;
+
         m_ControlledCollider?.UpdateContextInfo();
         m_AttackCooldown.SetLastUse();
         OnExitModule?.Invoke();

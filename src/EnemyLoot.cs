@@ -27,8 +27,8 @@ public class EnemyLoot : MonoBehaviour
 
     private void SpawnLoot()
     {
-        GoldParticlesManager.Instance.SpawnGold(transform.position, Random.Range(m_goldDropRange.x, m_goldDropRange.y));
-        int numberOfSouls = Random.Range(m_soulsDropRange.x, m_soulsDropRange.y);
+        GoldParticlesManager.Instance.SpawnGold(transform.position, Random.Range(m_goldDropRange.x, m_goldDropRange.y + 1));
+        int numberOfSouls = Random.Range(m_soulsDropRange.x, m_soulsDropRange.y + 1);
         SoulParticleManager.Instance.SpawnSouls(transform.position, numberOfSouls);
 
         foreach (LootDrop lootDrop in m_itemDrops)

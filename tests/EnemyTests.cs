@@ -93,6 +93,7 @@ namespace GameTests
             Assert.InRange(e.transform.position.x, 1f, 2f);
             Assert.Equal("MeleeAttack", e.GetComponentInChildren<Animator>().CurrentState);
             Assert.Equal(100, s.Player.GetHealth());
+            AI<AIMeleeAttackModuleNew>(e).SetLocked(false);
             Event(e, "Attack");
             Assert.Equal(90, s.Player.GetHealth());
             Assert.Empty(Host.Exceptions);
@@ -191,6 +192,7 @@ namespace GameTests
             Scene();
             Enemy brute = Spawn(EnemyPrefabs.Brute(), 6f);
             Lock(brute, "AIAoEAttack");
+            Build.Set(AI<AIChargeAttackModule>(brute), "m_requireGrounded", false, "m_AttackLayerMask", Build.Mask("Level", "Player"));
             Until(() => Module(brute) == "AIChargeAttack");
             Until(() => Module(brute) != "AIChargeAttack");
             Assert.True(brute.transform.position.x < -2f);
@@ -210,11 +212,16 @@ namespace GameTests
             Event(archer, "Attack");
             Arrow arrow = Object.FindObjectOfType<Arrow>();
             Assert.NotNull(arrow);
+            Host.Set(arrow, "m_drag", 5f);
+            Host.Step(2);
+            Assert.InRange(arrow.GetComponent<Rigidbody>().velocity.x, -14f, -13f);
             Until(() => arrow == null, 60);
             Assert.Equal(92, s.Player.GetHealth());
 
             Scene();
             Enemy caster = Spawn(EnemyPrefabs.Caster(), 4f);
+            int exits = 0;
+            Host.Get<UnityEngine.Events.UnityEvent>(AI<AIObjAttack>(caster), "OnExitModule").AddListener(() => exits++);
             Until(() => Module(caster) == "AIObjAttack");
             Host.Step(10);
             Assert.Equal(100, s.Player.GetHealth());
@@ -225,6 +232,7 @@ namespace GameTests
             Assert.Equal(92, s.Player.GetHealth());
             Assert.InRange(Until(() => Module(caster) != "AIObjAttack"), 1, 90);
             Assert.False(Child(caster, "Beam").activeSelf);
+            Assert.Equal(1, exits);
             int left = s.Player.GetHealth();
             Host.StepSeconds(0.5f);
             Assert.Equal(left, s.Player.GetHealth());
@@ -327,6 +335,11 @@ namespace GameTests
             Assert.Equal(1f, animator.speed);
             Host.StepSeconds(5f);
             Assert.Equal(3f, body.GetWalkForceLimit(), 3);
+            Effect(e, WeaponEffects.FREEZE, 2f);
+            Host.Step(2);
+            e.ClearAttackEffect(WeaponEffects.FREEZE);
+            Host.Step(5);
+            Assert.Equal(0f, e.GetSpriteRenderer().material.GetFloat("_GreyscaleBlend"));
         }
 
         [Fact]
@@ -509,6 +522,7 @@ namespace GameTests
             Assert.Equal(Color.red, boss.m_spriteRenderer.color);
             Assert.Equal(2, Count("Blood Hit") + Count("Hit Explosion"));
             Assert.False(s.MainCamera.GetComponent<Camera>().enabled);
+            boss.TakeDamage(10);
             Host.Step(5);
             Assert.Equal(1f, Time.timeScale);
             Assert.Equal(Color.white, boss.m_spriteRenderer.color);
@@ -542,10 +556,10 @@ namespace GameTests
             int gold = s.Inventory.Gold, soulsBefore = s.Inventory.Souls;
             brute.ReceiveAttack(new AttackEffects(1000));
             Host.Step();
-            Assert.InRange(s.Inventory.Gold - gold, 8, 19);
+            Assert.InRange(s.Inventory.Gold - gold, 8, 20);
             Assert.Equal(s.Inventory.Gold.ToString(), s.GoldText.text);
             int souls = s.SoulParticles.GetComponent<ParticleSystem>().particleCount;
-            Assert.InRange(souls, 2, 3);
+            Assert.InRange(souls, 2, 4);
             float mana = s.Player.GetMana();
             for (int i = 0; i < souls; i++) Host.SendParticleCollision(s.SoulParticles, s.PlayerObject);
             Assert.Equal(soulsBefore + souls, s.Inventory.Souls);

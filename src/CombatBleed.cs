@@ -57,6 +57,7 @@ public class CombatBleed : CombatEffectBase
     {
         m_stacksRemaining = 0;
         m_timer = 0.0f;
+        m_bleedPS.GetComponent<ParticleSystem>().Stop(true, ParticleSystemStopBehavior.StopEmittingAndClear);
         m_onEffectChangeStatus?.Invoke(false);
     }
 }

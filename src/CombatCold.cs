@@ -17,6 +17,11 @@ public class CombatCold : CombatEffectBase
         m_materialInstance = m_character.GetSpriteRenderer().material;
     }
 
+    private void OnDestroy()
+    {
+        Destroy(m_materialInstance);
+    }
+
     protected override void ApplyAttackEffects(AttackEffect _attackEffect, int _attackDamage, GameObject _attacker)
     {
         m_stacksRemaining += (int)_attackEffect.FloatValue;

@@ -31,7 +31,7 @@ public class CombatPoison : CombatEffectBase
         m_stacksRemaining += (int)_attackEffect.FloatValue;
         m_stacksRemaining = Mathf.Clamp(m_stacksRemaining, 0, m_maxStacks);
         m_currentStackTicksRemaining = m_ticksPerStack;
-        if (m_stacksRemaining == 0)
+        if (m_stacksRemaining > 0)
         {
             m_poisonPS.Emit(5);
         }

@@ -53,10 +53,10 @@ public class GhostDissapear : MonoBehaviour
         {
             OnDissappear?.Invoke();
         }
-        LeanTween.value(_visible ? 1 : 0, _visible ? 0 : 1, 0.5f)
-            .setOnUpdate((float val) => 
+        LeanTween.cancel(gameObject);
+        LeanTween.value(gameObject, (float val) => 
         { 
             m_materialInstance.SetFloat("_FadeAmount", val); 
-        });
+        }, _visible ? 1 : 0, _visible ? 0 : 1, 0.5f);
     }
 }

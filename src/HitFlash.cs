@@ -9,7 +9,7 @@ public class HitFlash : MonoBehaviour
     [SerializeField]
     private float m_maxBlend = 0.3f;
     [SerializeField]
-    private Color m_flashColor = new Color (178.0f, 0.0f, 0.0f, 255.0f);
+    private Color m_flashColor = new Color (178.0f / 255.0f, 0.0f, 0.0f, 1.0f);
 
     private Material m_materialInstance;
 

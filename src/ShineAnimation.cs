@@ -12,6 +12,11 @@ public class ShineAnimation : MonoBehaviour
         StartCoroutine(Shine());
     }
 
+    private void OnDestroy()
+    {
+        Destroy(m_materialInstance);
+    }
+
     private IEnumerator Shine()
     {
         yield return new WaitForSeconds(Random.Range(2.0f, 5.0f));

@@ -446,7 +446,7 @@ namespace GameTests
             Assert.Empty(Host.Exceptions);
         }
 
-        // Issue 7: GaiaModule.ChangePhase divided two ints, so a damaged Gaia got up in phase 3 and sent hornets.
+        // GaiaModule.ChangePhase must not divide two ints, or a damaged Gaia gets up in phase 3 and sends hornets.
         [Fact]
         public void Gaia_GettingUpAt80PercentStaysInPhase1_CrystalsOnlyNoHornets()
         {

@@ -196,7 +196,7 @@ namespace GameTests
             Assert.Empty(Host.Exceptions);
         }
 
-        // Issue 7: the second swing's chain threshold is 0.05 s scaled, not 1 s: a press early in it waits.
+        // The second swing's chain threshold is 0.05 s scaled, not 1 s: a press early in it waits.
         [Fact]
         public void Dagger_PressEarlyInSecondSwing_ChainsOnlyNearItsEnd()
         {

@@ -35,8 +35,8 @@ public class CombatCold : CombatEffectBase
 
     private void Slow()
     {
-        float newTime = (m_stacksRemaining - 1) * m_stackTime + (m_stackTime - m_stackTimer);
-        AttackEffect attackEffect = new AttackEffect(WeaponEffects.SLOW, newTime, Vector3.zero);
+        float slowDuration = (m_stacksRemaining - 1) * m_stackTime + (m_stackTime - m_stackTimer);
+        AttackEffect attackEffect = new AttackEffect(WeaponEffects.SLOW, slowDuration, Vector3.zero);
         m_character.ReceiveAttackEffect(attackEffect, 0, null);
     }
 

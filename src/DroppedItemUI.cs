@@ -104,12 +104,12 @@ public class DroppedItemUI : MonoBehaviour
     private void SetColours(ItemRarity _rarity)
     {
         // Set background colour
-        Color _rarityColour = GetRarityColour(_rarity);
+        Color rarityColour = GetRarityColour(_rarity);
 
-        m_itemIconBG.color = _rarityColour;
-        m_backgroundImage.color = _rarityColour;
+        m_itemIconBG.color = rarityColour;
+        m_backgroundImage.color = rarityColour;
             
-        m_itemTitle.color = _rarityColour;
+        m_itemTitle.color = rarityColour;
     }
 
     public void DeactivateUI(GameObject _gameObject)

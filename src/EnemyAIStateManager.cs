@@ -130,7 +130,7 @@ public class EnemyAIStateManager : MonoBehaviour
     /// </summary>
     public void PostFixedUpdateModuleSelection()
     {
-        EnemyAIModule prevmodule = GetCurrentModule();
+        EnemyAIModule prevModule = GetCurrentModule();
         
         UpdateBestApplicableModule();
 
@@ -139,7 +139,7 @@ public class EnemyAIStateManager : MonoBehaviour
 
         // Collision points are cleared and re-placed only when the module changed to a non-null
         // one. Switching to none leaves them as they are.
-        if (prevmodule != module && module != null)
+        if (prevModule != module && module != null)
         {
             m_EnemyController.GetCollider().ClearColPoints();
             module.PlaceMovingColPoint();

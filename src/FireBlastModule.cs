@@ -45,12 +45,12 @@ public class FireBlastModule : WeaponModuleBase
         }
 
         //Friction/Drag
-        Vector2 Drag = -0.5f * newVel.sqrMagnitude * m_CharacterController.GetDragConstant() * newVel.normalized;
-        Vector2 Velocity = newVel + Drag * Time.fixedDeltaTime;
-        Vector2 friction = m_CharacterController.GetFriction(Velocity, Drag, m_Friction);
-        Velocity += friction;
+        Vector2 drag = -0.5f * newVel.sqrMagnitude * m_CharacterController.GetDragConstant() * newVel.normalized;
+        Vector2 velocity = newVel + drag * Time.fixedDeltaTime;
+        Vector2 friction = m_CharacterController.GetFriction(velocity, drag, m_Friction);
+        velocity += friction;
 
-        m_ControlledCollider.UpdateWithVelocity(Velocity);
+        m_ControlledCollider.UpdateWithVelocity(velocity);
         m_CharacterController.TryAligningWithGround();
     }
     void StartAttack()

@@ -177,15 +177,15 @@ public class GaiaModule : EnemyAIModule
         {
 			Vector3 crystalPos = transform.position;
 			crystalPos.x = Random.Range(m_positionOffsetXMinMax.x, m_positionOffsetXMinMax.y);
-			RaycastHit _hit;
-			if (Physics.Raycast(crystalPos, Vector3.down, out _hit, 30f, 1 << LayerMask.NameToLayer("Level")))
+			RaycastHit hit;
+			if (Physics.Raycast(crystalPos, Vector3.down, out hit, 30f, 1 << LayerMask.NameToLayer("Level")))
             {
-				crystalPos = _hit.point;
+				crystalPos = hit.point;
 				crystalPos.y += 8;
 				m_crystalsActive++;
-				GameObject _obj = Instantiate(m_crystalSpawn, crystalPos, Quaternion.identity);
-				_obj.GetComponentInChildren<Character>().HasDied.AddListener(OnCrystalBreak);
-				_obj.SetActive(true);
+				GameObject crystal = Instantiate(m_crystalSpawn, crystalPos, Quaternion.identity);
+				crystal.GetComponentInChildren<Character>().HasDied.AddListener(OnCrystalBreak);
+				crystal.SetActive(true);
 			}
 		}
     }
@@ -195,10 +195,10 @@ public class GaiaModule : EnemyAIModule
 		m_crystalsActive--;
 		if (m_crystalsActive == 0)
         {
-			RaycastHit _hit;
-			if (Physics.Raycast(transform.position, Vector3.down, out _hit, 30f, 1 << LayerMask.NameToLayer("Level")))
+			RaycastHit hit;
+			if (Physics.Raycast(transform.position, Vector3.down, out hit, 30f, 1 << LayerMask.NameToLayer("Level")))
             {
-				m_downedYPos = _hit.point.y + 1.2f;
+				m_downedYPos = hit.point.y + 1.2f;
             }
 
 			m_isDowned = true;
@@ -290,7 +290,7 @@ public class GaiaModule : EnemyAIModule
 
 	private void OnDrawGizmosSelected()
 	{
-		if (Application.isPlaying == false) { return; }
+		if (!Application.isPlaying) { return; }
 
 		Gizmos.DrawWireSphere(GetCurrentTargetLocation(), 0.5f);
 	}

@@ -12,14 +12,14 @@ public class HUDHitFlash : MonoBehaviour
     private void Awake()
     {
         m_canvasGroup = GetComponent<CanvasGroup>();
-        FindObjectOfType<Player>().DamageTaken.AddListener(StartCoroutine);
+        FindObjectOfType<Player>().DamageTaken.AddListener(RestartFlash);
     }
 
     /// <summary>
     /// Restarts the fade on every hit, so back-to-back hits each begin again from full alpha rather
     /// than running two fades together.
     /// </summary>
-    private void StartCoroutine()
+    private void RestartFlash()
     {
         if (m_flashRoutine != null) StopCoroutine(m_flashRoutine);
         m_flashRoutine = StartCoroutine(Flash());

@@ -32,8 +32,8 @@ public class HitParticles : MonoBehaviour
         if (particle.transform.childCount > 0 &&
             particle.transform.GetChild(0).GetComponent<ParticleSystem>())
         {
-            var main2 = particle.transform.GetChild(0).GetComponent<ParticleSystem>().main;
-            main2.startColor = m_bloodGradient;
+            var childMain = particle.transform.GetChild(0).GetComponent<ParticleSystem>().main;
+            childMain.startColor = m_bloodGradient;
         }
         main.startColor = m_bloodGradient;
 

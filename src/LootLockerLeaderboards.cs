@@ -24,9 +24,9 @@ public class LootLockerLeaderboards : MonoBehaviour
 
     private void UpdateTotalSouls()
     {
-        string leaderboardkey = "soulsLeaderboard";
+        string leaderboardKey = "soulsLeaderboard";
 
-        LootLockerSDKManager.SubmitScore("", m_totalSoulsCollected, leaderboardkey, response =>
+        LootLockerSDKManager.SubmitScore("", m_totalSoulsCollected, leaderboardKey, response =>
         {
             if (response.statusCode == 200)
             {
@@ -43,8 +43,8 @@ public class LootLockerLeaderboards : MonoBehaviour
     }
     public void UpdateHighestRound()
     {
-        string leaderboardkey = "roundLeaderboard";
-        LootLockerSDKManager.SubmitScore("", m_highestRoundReached, leaderboardkey, response =>
+        string leaderboardKey = "roundLeaderboard";
+        LootLockerSDKManager.SubmitScore("", m_highestRoundReached, leaderboardKey, response =>
         {
             if (response.statusCode == 200)
             {

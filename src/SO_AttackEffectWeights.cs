@@ -10,8 +10,8 @@ public class SO_AttackEffectWeights : ScriptableObject
         // The int overload of Random.Range excludes its max, so each entry is equally likely. The
         // weight is returned to the caller, not used for the pick. An empty list makes Range
         // return 0 and the indexer throws.
-        var weightStruct = m_attackEffectsWithWeights[UnityEngine.Random.Range(0, m_attackEffectsWithWeights.Count)];
-        return (weightStruct.m_attackEffect, weightStruct.m_weight);
+        var effectWithWeight = m_attackEffectsWithWeights[UnityEngine.Random.Range(0, m_attackEffectsWithWeights.Count)];
+        return (effectWithWeight.m_attackEffect, effectWithWeight.m_weight);
     }
 
     [Serializable]

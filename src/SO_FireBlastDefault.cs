@@ -7,9 +7,9 @@ public class SO_FireBlastDefault : SO_EquippedWeaponBase
     [SerializeField]
     protected float m_speedMultiplier;
 
-    public virtual void Attack(GroundedCharacterController _characterController, Vector3 _attackBoxPosPosition, Vector3 _attackBoxSize, LayerMask _layerMask)
+    public virtual void Attack(GroundedCharacterController _characterController, Vector3 _attackBoxPosition, Vector3 _attackBoxSize, LayerMask _layerMask)
     {
-        Collider[] hits = Physics.OverlapBox(_attackBoxPosPosition, _attackBoxSize / 2, Quaternion.identity, _layerMask, QueryTriggerInteraction.Collide);
+        Collider[] hits = Physics.OverlapBox(_attackBoxPosition, _attackBoxSize / 2, Quaternion.identity, _layerMask, QueryTriggerInteraction.Collide);
         AttackEffects attackEffects = new AttackEffects(GetWeaponDamage(), _characterController.gameObject, AttackEffects);
         var hitCharacters = new HashSet<Character>();
         foreach (Collider hit in hits)

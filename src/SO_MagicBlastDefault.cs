@@ -19,23 +19,23 @@ public class SO_MagicBlastDefault : SO_EquippedWeaponBase
     [SerializeField]
     private SO_SoundEffect m_buildUpSFX;
 
-    public void Attack(GroundedCharacterController _CharacterController, LayerMask m_LayerMask)
+    public void Attack(GroundedCharacterController _characterController, LayerMask _layerMask)
     {
-        _CharacterController.StartCoroutine(SpawnShards(_CharacterController));
+        _characterController.StartCoroutine(SpawnShards(_characterController));
     }
 
-    private IEnumerator SpawnShards(GroundedCharacterController _CharacterController)
+    private IEnumerator SpawnShards(GroundedCharacterController _characterController)
     {
         // Build up shards
         m_buildUpSFX.Play();
-        Vector3 playerPos = _CharacterController.transform.position;
-        Enemy[] enemies2 = FindObjectsOfType<Enemy>();
+        Vector3 playerPos = _characterController.transform.position;
+        Enemy[] enemies = FindObjectsOfType<Enemy>();
         GameObject[] shards = new GameObject[m_numOfShards];
         for (int i = 0; i < m_numOfShards; i++)
         {
             shards[i] = Instantiate(m_shardPrefab, playerPos, Quaternion.identity);
             shards[i].GetComponent<Collider>().enabled = false;
-            shards[i].GetComponent<HomingMissile>().m_target = enemies2.Length <= 0 ? null : enemies2[Random.Range(0, enemies2.Length)].transform;
+            shards[i].GetComponent<HomingMissile>().m_target = enemies.Length <= 0 ? null : enemies[Random.Range(0, enemies.Length)].transform;
             shards[i].GetComponent<HomingMissile>().enabled = false;
         }
         
@@ -60,7 +60,7 @@ public class SO_MagicBlastDefault : SO_EquippedWeaponBase
         // Start homing
         System.Random rnd = new System.Random();
         shards = shards.OrderBy(i => rnd.Next()).ToArray();
-        AttackEffects attackEffects = new AttackEffects(GetWeaponDamage(), _CharacterController.gameObject, AttackEffects);
+        AttackEffects attackEffects = new AttackEffects(GetWeaponDamage(), _characterController.gameObject, AttackEffects);
         foreach(GameObject shard in shards)
         {
             shard.GetComponent<Collider>().enabled = true;

@@ -60,9 +60,9 @@ public class SurvivalSpawner : MonoBehaviour
     /// <returns></returns>
     IEnumerator SpawnEnemy(EnemySpawn _enemy, int _count = 1)
     {
-        float playableAreaHeight = (m_areaMax.y + m_areaMin.y) / 2;
+        float playableAreaMidY = (m_areaMax.y + m_areaMin.y) / 2;
         float playableAreaRange = m_areaMax.y - m_areaMin.y;
-        float highestSpawnHeight = (playableAreaHeight + (playableAreaRange / 4));
+        float highestSpawnHeight = (playableAreaMidY + (playableAreaRange / 4));
 
         float x = Random.Range(m_areaMin.x, m_areaMax.x);
         //Flying enemies are selected to spawn so they dont overlap the hazardous ground.

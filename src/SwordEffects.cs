@@ -9,45 +9,45 @@ public class SwordEffects : MonoBehaviour
     [SerializeField]
     private Transform m_spriteTransform;
     [SerializeField]
-    private SwordEffects.SlashEffect[] m_slashEffects;
+    private SlashEffect[] m_slashEffects;
 
     void Awake()
     {
         m_spriteAnimator.AnimationEvent.AddListener(PlayEffect);
 
-        foreach (var _slash in m_slashEffects)
+        foreach (var slash in m_slashEffects)
         {
-            _slash.Init();
+            slash.Init();
 
         }
     }
 
-    void PlayEffect(string effect)
+    void PlayEffect(string _eventName)
     {
         // Facing comes from the sign of the sprite's x scale. A scale of zero counts as left.
         float multiplier = m_spriteTransform.localScale.x > 0 ? 1 : -1;
 
 
-        foreach (var _slash in m_slashEffects)
+        foreach (var slash in m_slashEffects)
         {
             // Every slash whose event name matches plays, so several effects can share one event.
             // Unmatched names do nothing.
-            if (_slash.m_animationEvent == effect)
+            if (slash.m_animationEvent == _eventName)
             {
-                _slash.PlayEffect(multiplier);
+                slash.PlayEffect(multiplier);
             }
         }
     }
 
-    public void ChangeEffectColour(SO_WeaponBase m_sword)
+    public void ChangeEffectColour(SO_WeaponBase _weapon)
     {
         // Only SO_SwordDefault carries an effect colour. Other weapons leave the current colours
         // unchanged.
-        if (!(m_sword is SO_SwordDefault)) return;
+        if (!(_weapon is SO_SwordDefault)) return;
 
-        foreach (var _slash in m_slashEffects)
+        foreach (var slash in m_slashEffects)
         {
-            _slash.ChangeColour((m_sword as SO_SwordDefault).GetEffectColor());
+            slash.ChangeColour((_weapon as SO_SwordDefault).GetEffectColor());
         }
     }
 

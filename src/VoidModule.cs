@@ -133,11 +133,11 @@ public class VoidModule : EnemyAIModule
 
         while (numSpawned < _numToSpawn)
         {
-            Vector3 rayPos = Camera.main.ViewportToWorldPoint(new Vector2(Random.value, Random.value));
-            rayPos.z = 0;
+            Vector3 spawnPos = Camera.main.ViewportToWorldPoint(new Vector2(Random.value, Random.value));
+            spawnPos.z = 0;
             GameObject skull = GameObject.Instantiate(
                 m_skullPrefab,
-                rayPos,
+                spawnPos,
                 Quaternion.identity);
 
             skull.GetComponent<EnemyLoot>().RemoveLootDrops();

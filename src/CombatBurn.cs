@@ -65,8 +65,6 @@ public class CombatBurn : CombatEffectBase
 
     private void BurnNearbyEnemies()
     {
-        AttackEffects effect = new AttackEffects(m_nearbyBurnDamage, null, null);
-
         LayerMask layerMask = LayerMask.GetMask("Enemy");
         Collider[] colliders = Physics.OverlapSphere(m_character.transform.position, m_burnDamageRadius, layerMask);
 

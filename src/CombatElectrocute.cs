@@ -33,9 +33,6 @@ public class CombatElectrocute : CombatEffectBase
 
     private void ElectrocuteNearbyEnemies()
     {
-        var attackEffect = new AttackEffects(0, null, null);
-
-        attackEffect.m_damage = m_nearbyElectricDamage;
         LayerMask layerMask = LayerMask.GetMask("Enemy");
         Collider[] colliders = Physics.OverlapSphere(m_character.transform.position, m_electricDamageRadius, layerMask);
 

@@ -97,15 +97,7 @@ public class DaggerModule : WeaponModuleBase
 
         // Clear the buffer so one press chains at most one extra swing.
         m_AttackPressedAgain = false;
-        if (m_ControlledCollider.IsGrounded())
-        {
-            m_ControlledCollider.SetVelocity(Vector3.zero);
-        }
-
-        if (!m_ControlledCollider.IsGrounded())
-        {
-            m_ControlledCollider.SetVelocity(Vector3.zero);
-        }
+        m_ControlledCollider.SetVelocity(Vector3.zero);
     }
 
     protected override void Attack()
@@ -197,12 +189,12 @@ public class DaggerModule : WeaponModuleBase
     {
         // Past the highest enum value, the combo wraps to ATTACK1 (0). This relies on the values
         // being contiguous from 0.
-        int currentAttackInt = (int)m_currentAttack + 1;
-        if (currentAttackInt > System.Enum.GetValues(typeof(CurrentAttack)).Cast<int>().Max())
+        int nextAttackInt = (int)m_currentAttack + 1;
+        if (nextAttackInt > System.Enum.GetValues(typeof(CurrentAttack)).Cast<int>().Max())
         {
-            currentAttackInt = 0;
+            nextAttackInt = 0;
         }
-        return (CurrentAttack)currentAttackInt;
+        return (CurrentAttack)nextAttackInt;
     }
 
     protected override void HandleAnimationEvent(string message)

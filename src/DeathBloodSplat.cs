@@ -19,10 +19,10 @@ public class DeathBloodSplat : MonoBehaviour
 
     private void CreateSplatDecal()
     {
-        GameObject t = Instantiate(m_bloodDieDecal, m_spriteRenderer.bounds.center,Quaternion.identity);
+        GameObject decal = Instantiate(m_bloodDieDecal, m_spriteRenderer.bounds.center,Quaternion.identity);
 
-        t.GetComponent<SpriteRenderer>().color = m_decalColour;
-        t.GetComponent<Transform>().localScale = Vector3.one * Random.Range(1.0f, 1.5f);
-        t.transform.rotation = Quaternion.Euler(0.0f, 0.0f, Random.Range(0, 360));
+        decal.GetComponent<SpriteRenderer>().color = m_decalColour;
+        decal.transform.localScale = Vector3.one * Random.Range(1.0f, 1.5f);
+        decal.transform.rotation = Quaternion.Euler(0.0f, 0.0f, Random.Range(0, 360));
     }
 }

@@ -7,12 +7,10 @@ public class DroppedWeapon : DroppedItem
     private SO_EquippedWeaponBase m_weaponVariant;
 
     private PlayerInput m_playerInput;
-    private Rigidbody m_weaponRB;
 
     private void Start()
     {
         m_playerInput = FindObjectOfType<PlayerInput>();
-        m_weaponRB = GetComponentInParent<Rigidbody>();
 
         SetDroppedWeapon(m_weaponVariant);
     }

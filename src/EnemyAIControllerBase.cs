@@ -46,7 +46,7 @@ public abstract class EnemyAIControllerBase : MonoBehaviour
         {
             m_EnemyStateManager.UpdateBestApplicableModule();
             m_EnemyStateManager.UpdateInactiveModules();
-            if (m_EnemyStateManager.IsAbilityModuleRunning() == true)
+            if (m_EnemyStateManager.IsAbilityModuleRunning())
             {
                 m_EnemyStateManager.FixedUpdateCurrentModule();
             }

@@ -28,13 +28,6 @@ public class EnemyScaling : Singleton<EnemyScaling>
 
     IEnumerator Tester()
     {
-        string ownerAddress = "0x00000000000000000000000000000000000000a1";
-        string nftContractAddress = "0x00000000000000000000000000000000000000b2";
-        string _ = $"https://eth-mainnet.g.alchemy.com/nft/v2/YOUR_ALCHEMY_API_KEY/getNFTs?" +
-            $"owner={ownerAddress}&" +
-            $"contractAddresses[]={nftContractAddress}&" +
-            $"withMetadata=true&" +
-                $"pageSize=100";
         string url = "https://eth-mainnet.alchemyapi.io/v2/YOUR_ALCHEMY_API_KEY";
         string contractAddress = "0x00000000000000000000000000000000000000b2";
         string functionSignature = "0x06fdde03000000000000000000000000";
@@ -54,7 +47,6 @@ public class EnemyScaling : Singleton<EnemyScaling>
         }}";
 
         string newBody = $@"{{""id"":1,""jsonrpc"":""2.0"",""method"":""eth_call"",""params"":[{{""to"":""{contractAddress}"",""gas"":""0x00"",""gasPrice"":""0x09184e72a000"",""value"":""0x00"",""data"":""{functionSignature}""}}]}}";
-        var n = new System.Net.Http.StringContent(@"{""id"":1,""jsonrpc"":""2.0"",""method"":""eth_call"",""params"":[{""to"":""0x00000000000000000000000000000000000000b2"",""gas"":""0x00"",""gasPrice"":""0x09184e72a000"",""value"":""0x00"",""data"":""0x06fdde03000000000000000000000000""}]}");
 
         newBody = @"{""id"":1,""jsonrpc"":""2.0"",""method"":""eth_call"",""params"":[{""to"":""0x00000000000000000000000000000000000000b2"",""data"":""0x06fdde03000000000000000000000000""}]}";
 

@@ -129,7 +129,6 @@ public class GaiaVoidModule : EnemyAIModule
             if(Physics.Raycast(rayPos, Vector3.down, out raycastHit, 30.0f, 1 << LayerMask.NameToLayer("Level")))
             {
                 Vector3 spawnPos = raycastHit.point;
-                spawnPos.y = 4.25f;
                 spawnPos.y = 9.33f;
 
                 GameObject beamManager = GameObject.Instantiate(
@@ -236,7 +235,7 @@ public class GaiaVoidModule : EnemyAIModule
             return;
         }
 
-        Vector2 currentDirectionToTarget = (Vector2)(GetCurrentTargetLocation() - m_CharacterController.transform.position).normalized;
+        Vector2 currentDirectionToTarget = (GetCurrentTargetLocation() - m_CharacterController.transform.position).normalized;
         float distanceToTarget = Vector2.Distance(GetCurrentTargetLocation(), m_CharacterController.transform.position);
 
         m_CharacterController.SetLastGoodDirection(new Vector2(m_targetFinder.m_directionToPlayerNormalised.x > 0 ? 1 : -1, 0));

@@ -12,8 +12,6 @@ public class GhostDissapear : MonoBehaviour
 
     [SerializeField] private EnemyAIModule[] m_invisibleModules;
 
-    private LTDescr m_tween;
-
     private Material m_materialInstance;
 
     private void Awake()

@@ -149,11 +149,11 @@ public class LootLockerLogin : MonoBehaviour
             splicersToSave = splicerIDs.Union(currentSplicerIDs).ToArray();
         }
 
-        string value = string.Join(";", splicersToSave.ToArray());
+        string value = string.Join(";", splicersToSave);
 
-        LootLockerSDKManager.UpdateOrCreateKeyValue("splicersUsed", value, (getPersistentStoragResponse) =>
+        LootLockerSDKManager.UpdateOrCreateKeyValue("splicersUsed", value, (response) =>
         {
-            if (getPersistentStoragResponse.success)
+            if (response.success)
             {
                 Debug.Log("Successfully updated player storage");
                 return;

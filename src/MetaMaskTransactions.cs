@@ -40,7 +40,7 @@ public class MetaMaskTransactions : MonoBehaviour
     private void OnTransactionResult(object sender, MetaMask.MetaMaskEthereumRequestResultEventArgs e)
     {
         m_completeText.color = m_stepReachedColor;
-        UnityEngine.Debug.Log(e.Result.GetString());
+        Debug.Log(e.Result.GetString());
     }
 
     public void ResetTextColours()

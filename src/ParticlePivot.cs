@@ -8,7 +8,7 @@ public class ParticlePivot : MonoBehaviour
     // Start is called before the first frame update
     void Start()
     {
-        this.ps = GetComponent<ParticleSystem>();
+        ps = GetComponent<ParticleSystem>();
         psr = GetComponent<ParticleSystemRenderer>();
 
         var rot = ps.rotationOverLifetime;

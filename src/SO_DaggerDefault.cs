@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using UnityEngine;
 
 [System.Serializable]
-[CreateAssetMenuAttribute(fileName = "Daggers", menuName = "ScriptableObjects/Weapon/Daggers/Default", order = 1)]
+[CreateAssetMenu(fileName = "Daggers", menuName = "ScriptableObjects/Weapon/Daggers/Default", order = 1)]
 public class SO_DaggerDefault : SO_EquippedWeaponBase
 {
     [SerializeField]

@@ -8,12 +8,8 @@ public class SO_ThrownDamageBase : SO_ThrownWeaponBase
     [SerializeField] private bool m_destroyOnEnemyHit;
     [SerializeField] private GameObject m_destroyPS;
 
-    private GameObject m_originObject;
-
     public override void TriggerEffect(Collider _other, GameObject _originObject)
     {
-        m_originObject = _originObject;
-
         var attackPower = new AttackEffects(GetWeaponDamage(), _originObject, AttackEffects);
 
         // Only colliders carrying an Enemy take damage; anything else counts as a miss.

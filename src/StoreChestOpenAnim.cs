@@ -34,7 +34,7 @@ public class StoreChestOpenAnim : MonoBehaviour
     {
         m_shouldShake = false;
         // OnComplete is raised when the spring back to full height ends.
-        LeanTween.scaleY(gameObject, 1f, 0.2f).setOnComplete(Explode).setEase(LeanTweenType.easeOutElastic).setOnComplete(OnComplete.Invoke);
+        LeanTween.scaleY(gameObject, 1f, 0.2f).setEase(LeanTweenType.easeOutElastic).setOnComplete(OnComplete.Invoke);
     }
 
     /// <summary>

@@ -7,7 +7,6 @@ using UnityEngine;
 public class StunnedModule : GroundedControllerAbilityModule
 {
     [SerializeField] private CooldownTimer m_StunLength = new CooldownTimer();
-    private bool m_basicHitStun = true;
     Vector2 m_startVelocity = Vector2.zero;
 
     /// <summary>

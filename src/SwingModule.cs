@@ -134,7 +134,7 @@ public class SwingModule : GroundedControllerAbilityModule
         
         // Puts the character back on the circle around the anchor every step, so velocity
         // integration cannot change the rope length.
-        m_ControlledCollider.SetPosition(m_swingPoint + -swingAngle * m_swingDistance);
+        m_ControlledCollider.SetPosition(m_swingPoint - swingAngle * m_swingDistance);
         // The sprite's up axis points at the anchor.
         m_spriteAnimator.transform.up = swingAngle;
 

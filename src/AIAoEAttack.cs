@@ -82,13 +82,13 @@ public class AIAoEAttack : EnemyAIModule
         m_ControlledCollider.SetVelocity(Vector2.zero);
 
         Vector3 pos1Offset = m_AttackSpherePos1Offset;
-        Vector3 pos2offset = m_AttackSpherePos2Offset;
+        Vector3 pos2Offset = m_AttackSpherePos2Offset;
         pos1Offset.x = m_CharacterController.GetLastGoodVelocityDirection().x > 0 ? pos1Offset.x : -pos1Offset.x;
-        pos2offset.x = m_CharacterController.GetLastGoodVelocityDirection().x > 0 ? pos2offset.x : -pos2offset.x;
+        pos2Offset.x = m_CharacterController.GetLastGoodVelocityDirection().x > 0 ? pos2Offset.x : -pos2Offset.x;
 
         Collider[] hitColliders = Physics.OverlapCapsule(
             m_CharacterController.transform.position + pos1Offset,
-            m_CharacterController.transform.position + pos2offset,
+            m_CharacterController.transform.position + pos2Offset,
             m_AttackAreaRadius,
             m_AttackLayerMask,
             QueryTriggerInteraction.Collide);
@@ -116,11 +116,11 @@ public class AIAoEAttack : EnemyAIModule
             return;
 
         Vector3 pos1Offset = m_AttackSpherePos1Offset;
-        Vector3 pos2offset = m_AttackSpherePos2Offset;
+        Vector3 pos2Offset = m_AttackSpherePos2Offset;
         pos1Offset.x = m_CharacterController.GetLastGoodVelocityDirection().x > 0 ? pos1Offset.x : -pos1Offset.x;
-        pos2offset.x = m_CharacterController.GetLastGoodVelocityDirection().x > 0 ? pos2offset.x : -pos2offset.x;
+        pos2Offset.x = m_CharacterController.GetLastGoodVelocityDirection().x > 0 ? pos2Offset.x : -pos2Offset.x;
 
         Gizmos.DrawWireSphere(m_CharacterController.transform.position + pos1Offset, m_AttackAreaRadius);
-        Gizmos.DrawWireSphere(m_CharacterController.transform.position + pos2offset, m_AttackAreaRadius);
+        Gizmos.DrawWireSphere(m_CharacterController.transform.position + pos2Offset, m_AttackAreaRadius);
     }
 }

@@ -110,7 +110,7 @@ public class AIChargeAttackModule : EnemyAIModule
     private void TryAttack()
     {
         if (m_hitFramesOn == false) { return; }
-        if (m_hasDamagedPlayer == true) { return; }
+        if (m_hasDamagedPlayer) { return; }
 
         Vector3 attackPos = m_AttackSpherePosOffset;
         attackPos.x = m_CharacterController.GetLastGoodVelocityDirection().x > 0 ? attackPos.x : -attackPos.x;
@@ -118,13 +118,13 @@ public class AIChargeAttackModule : EnemyAIModule
         Collider[] hits = Physics.OverlapSphere(m_CharacterController.transform.position + attackPos, m_AttackSphereRadius, m_AttackLayerMask, QueryTriggerInteraction.Ignore);
         foreach (Collider hit in hits)
         {
-            Player _p;
-            if (hit.TryGetComponent(out _p) == false)
+            Player player;
+            if (hit.TryGetComponent(out player) == false)
             {
                 continue;
             }
 
-            _p.ReceiveAttack(m_attackEffects);
+            player.ReceiveAttack(m_attackEffects);
             m_hasDamagedPlayer = true;
         }
     }

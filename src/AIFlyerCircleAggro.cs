@@ -57,7 +57,7 @@ public class AIFlyerCircleAggro : EnemyAIModule
 
         Vector3 offsetFromCenter = m_topNodeOffset;
 
-         if ((m_targetFinder.m_directionToPlayerNormalised.x > 0 ^ m_preferredSide > 0) == true)
+         if (m_targetFinder.m_directionToPlayerNormalised.x > 0 ^ m_preferredSide > 0)
             {
             offsetFromCenter = m_sideNodeAngle.normalized * m_preferredDistance;
 

@@ -46,7 +46,7 @@ public class AIFreezeModule : EnemyAIModule
     private Material m_materialInstance;
     private Coroutine m_materialAnimCoroutine;
 
-    private CooldownTimer m_stunLength = new();
+    private CooldownTimer m_freezeLength = new();
     private Vector3 m_startVelocity = Vector3.zero;
 
     public override void InitModule(EnemyAIControllerBase a_CharacterControllerBase)
@@ -93,7 +93,7 @@ public class AIFreezeModule : EnemyAIModule
         if (_attackEffect != WeaponEffects.FREEZE)
             return;
 
-        m_stunLength.SetCooldown(0.0f);
+        m_freezeLength.SetCooldown(0.0f);
 
         SetProperties(m_innerOutlineOriginal, m_colorRampOriginal, m_greyScaleOriginal, false);
 
@@ -103,8 +103,8 @@ public class AIFreezeModule : EnemyAIModule
 
     private void Freeze(float _length)
     {
-        m_stunLength.SetCooldown(_length);
-        m_stunLength.SetLastUse();
+        m_freezeLength.SetCooldown(_length);
+        m_freezeLength.SetLastUse();
 
         if (m_materialAnimCoroutine != null) StopCoroutine(m_materialAnimCoroutine);
         m_materialAnimCoroutine = StartCoroutine(FreezeMaterial(_length));
@@ -139,12 +139,12 @@ public class AIFreezeModule : EnemyAIModule
 
     public override bool CanEnd()
     {
-        return m_stunLength.IsComplete;
+        return m_freezeLength.IsComplete;
     }
 
     public override bool IsApplicable()
     {
-        return !m_stunLength.IsComplete;
+        return !m_freezeLength.IsComplete;
     }
 
     public override string GetSpriteState()

@@ -16,9 +16,9 @@ public class AIHitOnTouch : MonoBehaviour
 
         if (other.gameObject.CompareTag("Player"))
         {
-            Player p = other.gameObject.GetComponent<Player>();
-            p.ReceiveAttack(m_attackEffects);
-            if (!p.IsImmune)
+            Player player = other.gameObject.GetComponent<Player>();
+            player.ReceiveAttack(m_attackEffects);
+            if (!player.IsImmune)
             {
                 m_hitSFX?.Play();
             }

@@ -86,10 +86,10 @@ public class AIMeleeAttackModuleNew : EnemyAIModule
         Collider[] hits = Physics.OverlapSphere(m_CharacterController.transform.position + attackPos, m_AttackSphereRadius, m_AttackLayerMask, QueryTriggerInteraction.Ignore);
         foreach (Collider hit in hits)
         {
-            Player _p;
-            if (hit.TryGetComponent(out _p))
+            Player player;
+            if (hit.TryGetComponent(out player))
             {
-                _p.ReceiveAttack(m_AttackEffects);
+                player.ReceiveAttack(m_AttackEffects);
             }
         }
     }

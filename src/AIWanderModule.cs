@@ -60,7 +60,7 @@ public class AIWanderModule : EnemyAIModule
     {
         LayerMask mask = 1 << LayerMask.NameToLayer("Level");
 
-        float distanceToBottom = (float)m_CharacterController.GetComponent<CapsuleCollider>().height / 2.0f + m_CharacterController.GetComponent<CapsuleCollider>().radius;
+        float distanceToBottom = m_CharacterController.GetComponent<CapsuleCollider>().height / 2.0f + m_CharacterController.GetComponent<CapsuleCollider>().radius;
         float direction = m_ControlledCollider.GetVelocity().x > 0 ? 1 : -1;
 
         return !Physics.Raycast(

@@ -27,7 +27,7 @@ public class Arrow : MonoBehaviour
 
     bool m_playerArrow;
 
-    Vector3 m_initalDirection;
+    Vector3 m_initialDirection;
     Vector3 m_currentVelocity;
     // Enemies already hit, so one with several colliders takes the arrow once.
     HashSet<Enemy> m_hitEnemies = new HashSet<Enemy>();
@@ -39,7 +39,7 @@ public class Arrow : MonoBehaviour
 
     public void SetInitialDirection(Vector3 _direction)
     {
-        m_initalDirection = _direction;
+        m_initialDirection = _direction;
     }
 
     /// <summary>
@@ -62,7 +62,7 @@ public class Arrow : MonoBehaviour
     {
         // The direction is normalised, so only its heading matters. A zero direction gives zero
         // velocity.
-        m_currentVelocity = m_initalDirection.normalized * m_speed;
+        m_currentVelocity = m_initialDirection.normalized * m_speed;
         
         if (!m_head)
         {

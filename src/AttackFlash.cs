@@ -31,16 +31,16 @@ public class AttackFlash : MonoBehaviour
 
     private IEnumerator AttackFlashAnimation()
     {
-        Material m_instance = m_spriteRenderer.material;
+        Material material = m_spriteRenderer.material;
 
-        m_instance.SetColor("_HitEffectColor", m_flashColor);
+        material.SetColor("_HitEffectColor", m_flashColor);
 
         for (int i = 0; i < m_numFlashes; i++)
         {
             float flashTimeLeft = m_flashTime;
             while(flashTimeLeft > 0.0f)
             {
-                m_instance.SetFloat("_HitEffectBlend", (flashTimeLeft / m_flashTime) * m_maxBlend);
+                material.SetFloat("_HitEffectBlend", (flashTimeLeft / m_flashTime) * m_maxBlend);
                 flashTimeLeft -= Time.deltaTime;
                 yield return null;
             }
@@ -48,6 +48,6 @@ public class AttackFlash : MonoBehaviour
             yield return new WaitForSeconds(m_flashTimeGap);
         }
 
-        m_instance.SetFloat("_HitEffectBlend", 0.0f);
+        material.SetFloat("_HitEffectBlend", 0.0f);
     }
 }

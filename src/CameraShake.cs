@@ -55,7 +55,7 @@ public class CameraShake : MonoBehaviour
     {
         Vector2 offsets = Vector2.zero;
         float seed = Random.value;
-        Vector3 rotationOffset = Vector2.zero;
+        Vector3 rotationOffset = Vector3.zero;
         m_camera.enabled = false;
         m_shakeCamera.enabled = true;
 
